@@ -1,0 +1,66 @@
+using System;
+using Engine;
+using GameEntitySystem;
+using TemplatesDatabase;
+
+namespace Game
+{
+  /// <summary>
+  /// Drops straw pickables when one of the handled crop blocks is removed at a ripe enough stage.
+  /// </summary>
+  public class SubsystemStrawBlockBehavior :SubsystemBlockBehavior
+  {
+    Random m_random = new Random();
+    SubsystemPickables m_subsystemPickables;
+    public int SowMode;
+
+    public override int[] HandledBlocks
+    {
+      get
+      {
+        // Only these two block contents reach OnBlockRemoved here.
+        return new int[2] { 174, 204 };
+      }
+    }
+
+    public override void Load(
+      ValuesDictionary valuesDictionary)
+    {
+      base.Load(valuesDictionary);
+      m_subsystemPickables = Project.FindSubsystem<SubsystemPickables>(true);
+      // SowMode is read from and written back to "Mode"; nothing else in this class uses it.
+      SowMode = (int)valuesDictionary.GetValue<int>("Mode");
+    }
+
+    public override void Save(
+      ValuesDictionary valuesDictionary)
+    {
+      valuesDictionary.SetValue<int>("Mode", SowMode);
+    }
+
+    public override void OnBlockRemoved(
+      int value,
+      int newValue,
+      int x,
+      int y,
+      int z)
+    {
+      int data = Terrain.ExtractData(value);
+      int size1 = RyeBlock.GetSize(data);
+      bool isWild1 = RyeBlock.GetIsWild(data);
+      int size2 = CottonBlock.GetSize(data);
+      bool isWild2 = CottonBlock.GetIsWild(data);
+      // The same data bits are read through both the rye and cotton layouts, so either reading can
+      // pass the test.
+      if ((isWild1 && size1 > 2) || (!isWild1 && size1 >= 4) || (isWild2 && size2 == 2) || (!isWild2 && size2 == 2))
+      {
+        // Int(0, 2) gives the number of straw items, so a ripe crop may drop none.
+        int num = m_random.Int(0, 2);
+        Vector3 position = new Vector3((float) x + m_random.Float(0.25f, 0.75f), (float) y + 0.25f, (float) z + m_random.Float(0.25f, 0.75f));
+        for (int index = 0; index < num; ++index)
+          m_subsystemPickables.AddPickable(Terrain.MakeBlockValue(998, 0, 2), 1, position, new Vector3?(), new Matrix?());
+      }
+    }
+
+  }
+}
