@@ -25,6 +25,7 @@ namespace Game
     		this.m_subsystemSky = base.Project.FindSubsystem<SubsystemSky>(true);
     		this.m_subsystemTerrain = base.Project.FindSubsystem<SubsystemTerrain>(true);
     		this.progress = valuesDictionary.GetValue<float>("Progress");
+    		this.point = base.Entity.FindComponent<ComponentBlockEntity>(true).Coordinates;
     	}
 
     	public override void Save(TemplatesDatabase.ValuesDictionary valuesDictionary, EntityToIdMap entityToIdMap)

@@ -10,8 +10,9 @@ using TemplatesDatabase;
 namespace Game
 {
     /// <summary>
-    /// Turns a thrown 1004 projectile back into a pickable once it is far enough from its thrower,
-    /// then pulls such pickables back each frame.
+    /// Using the cutter (997) on a creature with wool cuts it, dropping one wool (998 data 0).
+    /// Also turns a thrown 1004 projectile back into a pickable once it is far enough from its
+    /// thrower, then pulls such pickables back each frame.
     /// </summary>
     public class SubsystemCutterBlockBehavior : SubsystemBlockBehavior, IUpdateable
     {
@@ -42,6 +43,18 @@ namespace Game
             m_subsystemProjectiles = Project.FindSubsystem<SubsystemProjectiles>(throwOnError: true);
             m_subsystemBodies = Project.FindSubsystem<SubsystemBodies>(throwOnError: true);
         }
+        public override bool OnUse(Ray3 ray, ComponentMiner componentMiner)
+        {
+            BodyRaycastResult? bodyRaycastResult = componentMiner.Raycast<BodyRaycastResult>(ray, RaycastMode.Interaction, true, true, true);
+            ComponentWoolReg componentWoolReg = bodyRaycastResult?.ComponentBody.Entity.FindComponent<ComponentWoolReg>();
+            if (componentWoolReg != null && componentWoolReg.Cut())
+            {
+                m_subsystemPickables.AddPickable(Terrain.MakeBlockValue(998, 0, 0), 1, bodyRaycastResult.Value.ComponentBody.Position, null, null);
+                return true;
+            }
+            return false;
+        }
+
         public void Update(float dt)
         {
             foreach (Projectile proj in m_subsystemProjectiles.Projectiles)

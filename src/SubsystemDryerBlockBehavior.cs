@@ -75,8 +75,7 @@ namespace Game
     	public override void OnBlockGenerated(int value, int x, int y, int z, bool isLoaded)
     	{
     		ComponentBlockEntity blockEntity = base.SubsystemTerrain.Project.FindSubsystem<SubsystemBlockEntities>(true).GetBlockEntity(x, y, z);
-    		// Generated dryers get no point set here, so their ComponentDryer keeps point at its
-    		// default value.
+    		// The dryer takes its point from the block entity's coordinates when it loads.
     		if (Terrain.ExtractContents(value) == 994 && blockEntity == null)
     		{
     			TemplatesDatabase.DatabaseObject databaseObject = base.SubsystemTerrain.Project.GameDatabase.Database.FindDatabaseObject("Dryer", base.SubsystemTerrain.Project.GameDatabase.EntityTemplateType, true);

@@ -34,8 +34,8 @@ namespace Game
 			if (terrainRaycastResult.HasValue)
 			{
 				Vector3 vector = terrainRaycastResult.Value.HitPoint();
-                // Data 0, 1 and any unknown value keep the template name "null", which is still
-                // passed to CreateEntity.
+                // Data 0, 1 and any unknown value keep the template name "null", which names no
+                // template, so nothing is spawned for them.
                 string entityTemplateName = "null";
                 int num = Terrain.ExtractData(componentMiner.ActiveBlockValue);
                 switch (num)
@@ -61,6 +61,10 @@ namespace Game
                     case 8:
                         entityTemplateName = "WanderingMerchant";
                         break;
+                }
+                if (entityTemplateName == "null")
+                {
+                    return true;
                 }
 				CellFace cellFace = terrainRaycastResult.Value.CellFace;
 				int cellValue = m_subsystemTerrain.Terrain.GetCellValue(cellFace.X, cellFace.Y, cellFace.Z);

@@ -5,8 +5,7 @@ using TemplatesDatabase;
 namespace Game
 {
 	/// <summary>
-	/// This only loads audio. It overrides no handlers, so blocks 1008 and 1009 get no custom
-	/// behaviour here.
+	/// Using item 1008 or 1009 on terrain places the Cannon or the Schooner entity there.
 	/// </summary>
 	public class SubsystemVehiclesBlockBehavior : SubsystemBlockBehavior
 	{
@@ -19,6 +18,22 @@ namespace Game
 			1008,
 			1009
 		};
+		public override bool OnUse(Ray3 ray, ComponentMiner componentMiner)
+		{
+			TerrainRaycastResult? terrainRaycastResult = componentMiner.Raycast<TerrainRaycastResult>(ray, RaycastMode.Interaction, true, true, true);
+			if (terrainRaycastResult.HasValue)
+			{
+				Vector3 vector = terrainRaycastResult.Value.HitPoint();
+				Entity entity = DatabaseManager.CreateEntity(base.Project, (Terrain.ExtractContents(componentMiner.ActiveBlockValue) == 1008) ? "Cannon" : "Schooner", true);
+				entity.FindComponent<ComponentFrame>(true).Position = vector;
+				base.Project.AddEntity(entity);
+				componentMiner.RemoveActiveTool(1);
+				m_subsystemAudio.PlaySound("Audio/BlockPlaced", 1f, 0f, vector, 3f, true);
+				return true;
+			}
+			return false;
+		}
+
 		public override void Load(ValuesDictionary valuesDictionary)
 		{
 			base.Load(valuesDictionary);
