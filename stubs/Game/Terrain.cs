@@ -280,16 +280,11 @@ namespace Game
 		}
 
 		/// <summary>
-		/// Changes the cell and, unless told not to, drops the old block as a pickable.
+		/// Changes the cell; the stand-in has no block drops of its own, only the behaviors' ones.
 		/// </summary>
 		public void DestroyCell(int toolLevel, int x, int y, int z, int newValue, bool noDropping, bool noParticleSystem)
 		{
-			int oldValue = Terrain.GetCellValue(x, y, z);
 			ChangeCell(x, y, z, newValue);
-			if (!noDropping && Terrain.ExtractContents(oldValue) != 0)
-			{
-				Project.FindSubsystem<SubsystemPickables>(true).AddPickable(oldValue, 1, new Vector3(x + 0.5f, y + 0.5f, z + 0.5f));
-			}
 		}
 
 		/// <summary>
