@@ -4,7 +4,8 @@ using Engine.Graphics;
 namespace Game
 {
     /// <summary>
-    /// The cannon item: used on terrain it places a Cannon, and in a schooner's side columns it arms that side. A flat sprite item.
+    /// The cannon item: used on terrain it places a Cannon, and in a schooner's side columns it
+    /// arms that side. A flat sprite item.
     /// </summary>
     public class CannonBlock : Block
     {

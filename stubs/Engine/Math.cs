@@ -26,7 +26,6 @@ namespace Engine
 		public float Z;
 
 		public static readonly Vector3 Zero = new Vector3(0f);
-		public static readonly Vector3 UnitX = new Vector3(1f, 0f, 0f);
 		public static readonly Vector3 UnitY = new Vector3(0f, 1f, 0f);
 		public static readonly Vector3 UnitZ = new Vector3(0f, 0f, 1f);
 

@@ -40,7 +40,6 @@ namespace Game
 	public enum TerrainGenerationMode
 	{
 		Continent,
-		Island,
 		FlatContinent,
 		FlatIsland
 	}

@@ -12,7 +12,6 @@ namespace Game
 	public enum TerrainChunkState
 	{
 		NotLoaded,
-		InvalidContents1,
 		InvalidContents4,
 		InvalidLight,
 		Valid
@@ -122,8 +121,7 @@ namespace Game
 	public enum RaycastMode
 	{
 		Interaction,
-		Gathering,
-		Digging
+		Gathering
 	}
 
 	public interface ITerrainContentsGenerator
