@@ -83,6 +83,11 @@ namespace Game
 
 		public virtual bool IsCollidable => true;
 
+		/// <summary>
+		/// How high a body stands on the cell, in cells.
+		/// </summary>
+		public virtual float Height => 1f;
+
 		public virtual void Initialize()
 		{
 		}
@@ -141,10 +146,12 @@ namespace Game
 	}
 
 	/// <summary>
-	/// Data: bit 0 hydration, bits 1-2 nitrogen.
+	/// A sixteenth lower than a full cell. Data: bit 0 hydration, bits 1-2 nitrogen.
 	/// </summary>
 	public class SoilBlock : CubeBlock
 	{
+		public override float Height => 15f / 16f;
+
 		public static int SetNitrogen(int data, int nitrogen) => (data & ~6) | ((nitrogen & 3) << 1);
 	}
 

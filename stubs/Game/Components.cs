@@ -35,8 +35,8 @@ namespace Game
 	}
 
 	/// <summary>
-	/// Falls, floats by its density in water, stands on solid cells and is stopped by walls. A
-	/// ridden body sits on top of its parent.
+	/// Falls, floats by its density in water, stands on solid cells at their height and is stopped
+	/// by walls. A ridden body sits on top of its parent.
 	/// </summary>
 	public class ComponentBody : ComponentFrame, IUpdateable
 	{
@@ -111,7 +111,7 @@ namespace Game
 				if (IsSolidAt(cell))
 				{
 					StandingOnValue = CellValueAt(cell);
-					position.Y = y + 1f;
+					position.Y = y + BlocksManager.Blocks[Terrain.ExtractContents(StandingOnValue.Value)].Height;
 					velocity.Y = 0f;
 					float friction = MathF.Max(0f, 1f - 10f * dt);
 					velocity.X *= friction;

@@ -154,11 +154,11 @@ namespace Mod.Tests
 			ComponentNPCInventory inv = C<ComponentNPCInventory>(Npc(w, "Farmer", 5.5f, 5.5f, "Player"));
 			inv.AddSlotItems(0, Terrain.MakeBlockValue(173, 0, 6), 3);
 			inv.AddSlotItems(1, Terrain.MakeBlockValue(998, 0, 4), 2);
-			// Soil at the farmer's height, in the first swept column.
-			w.Get<SubsystemTerrain>().ChangeCell(4, 64, 4, 168);
-			w.Step();
-			Assert.Equal(204, Cell(w, 4, 65, 4));
-			Assert.Equal(Terrain.MakeBlockValue(168, 0, SoilBlock.SetNitrogen(0, 1)), Cell(w, 4, 64, 4));
+			// It tills the grass under the first column it sweeps, walks onto that soil (a sixteenth
+			// lower, so its own height drops a cell) and sows and fertilises it.
+			w.Run(5f);
+			Assert.Equal(204, Cell(w, 4, 64, 4));
+			Assert.Equal(Terrain.MakeBlockValue(168, 0, SoilBlock.SetNitrogen(0, 1)), Cell(w, 4, 63, 4));
 			Assert.Equal(2, inv.GetSlotCount(0));
 			Assert.Equal(1, inv.GetSlotCount(1));
 		}
