@@ -196,7 +196,7 @@ namespace Game
 		public static List<string> Categories = new List<string>();
 
 		/// <summary>
-		/// Reads the host's block data, then the mod's; each row is
+		/// Reads the host's block data, then the mod's; after '#' comments and a header, each row is
 		/// Index;Class;DisplayName;CraftingId;Category;Behaviors;MaxStacking;Description.
 		/// Unused slots hold the air block.
 		/// </summary>
@@ -205,7 +205,7 @@ namespace Game
 			foreach (string root in new[] { ContentManager.HostContentPath, ContentManager.ModContentPath })
 			{
 				string path = ContentManager.FindFile(root, "BlocksData");
-				foreach (string line in path == null ? new string[0] : File.ReadAllLines(path).Skip(1).Where(l => l.Trim().Length > 0))
+				foreach (string line in path == null ? new string[0] : File.ReadAllLines(path).Where(l => l.Trim().Length > 0 && !l.StartsWith('#')).Skip(1))
 				{
 					string[] f = line.Split(';');
 					Block block = (Block)Activator.CreateInstance(Project.FindType(f[1]));
