@@ -203,7 +203,6 @@ namespace Game
 		public ComponentHealth ComponentHealth;
 		public ComponentCreatureModel ComponentCreatureModel;
 		public ComponentCreatureSounds ComponentCreatureSounds;
-		public ComponentLocomotion ComponentLocomotion;
 		public ComponentPlayer ComponentPlayer;
 		public string DisplayName;
 
@@ -213,7 +212,6 @@ namespace Game
 			ComponentHealth = Entity.FindComponent<ComponentHealth>(true);
 			ComponentCreatureModel = Entity.FindComponent<ComponentCreatureModel>(true);
 			ComponentCreatureSounds = Entity.FindComponent<ComponentCreatureSounds>();
-			ComponentLocomotion = Entity.FindComponent<ComponentLocomotion>();
 			ComponentPlayer = Entity.FindComponent<ComponentPlayer>();
 			DisplayName = valuesDictionary.GetValue<string>("DisplayName");
 		}

@@ -41,7 +41,8 @@ namespace Game
 		/// </summary>
 		public static Project CreateWorld(WorldSettings worldSettings)
 		{
-			ValuesDictionary values = Template("GameProject", GameDatabaseOf.ProjectTemplateType);
+			Initialize();
+			ValuesDictionary values = Template("GameProject", DatabaseManager.GameDatabase.ProjectTemplateType);
 			ValuesDictionary gameInfo = values.GetValue<ValuesDictionary>("GameInfo");
 			gameInfo.SetValue("GameMode", worldSettings.GameMode);
 			gameInfo.SetValue("TerrainGenerationMode", worldSettings.TerrainGenerationMode);
@@ -51,19 +52,10 @@ namespace Game
 			return project;
 		}
 
-		private static GameDatabase GameDatabaseOf
-		{
-			get
-			{
-				Initialize();
-				return DatabaseManager.GameDatabase;
-			}
-		}
-
 		private static ValuesDictionary Template(string name, TemplatesDatabase.DatabaseObjectType type)
 		{
 			ValuesDictionary values = new ValuesDictionary();
-			values.PopulateFromDatabaseObject(GameDatabaseOf.Database.FindDatabaseObject(name, type, true));
+			values.PopulateFromDatabaseObject(DatabaseManager.GameDatabase.Database.FindDatabaseObject(name, type, true));
 			return values;
 		}
 
@@ -138,10 +130,11 @@ namespace Game
 		/// </summary>
 		public static Project LoadWorld(SavedWorld savedWorld)
 		{
-			Project project = new Project(DatabaseManager.GameDatabase, Overlay(Template("GameProject", GameDatabaseOf.ProjectTemplateType), savedWorld.Project));
+			Initialize();
+			Project project = new Project(DatabaseManager.GameDatabase, Overlay(Template("GameProject", DatabaseManager.GameDatabase.ProjectTemplateType), savedWorld.Project));
 			foreach (ValuesDictionary saved in savedWorld.Entities)
 			{
-				project.AddEntity(project.CreateEntity(Overlay(Template(saved.DatabaseObject.Name, GameDatabaseOf.EntityTemplateType), saved)));
+				project.AddEntity(project.CreateEntity(Overlay(Template(saved.DatabaseObject.Name, DatabaseManager.GameDatabase.EntityTemplateType), saved)));
 			}
 			GenerateChunks(project);
 			return project;

@@ -95,8 +95,6 @@ namespace Game
 			m_container = container;
 		}
 
-		public int Count => m_widgets.Count;
-
 		public void Add(Widget widget)
 		{
 			m_widgets.Add(widget);
