@@ -108,6 +108,7 @@ namespace Game
 		{
 			ComponentVehicle componentVehicle = m_componentBody.Entity.FindComponent<ComponentVehicle>();
 			vect = Vector3.Zero;
+			isAiming = false;
 			if (m_onFireParticleSystem != null)
 			{
 				m_onFireParticleSystem.IsStopped = true;

@@ -254,7 +254,7 @@ namespace Game
 			Vector3 vector2 = new Vector3(terrainRaycastResult2.Value.CellFace.X + 0.5f, terrainRaycastResult2.Value.CellFace.Y + 0.5f, terrainRaycastResult2.Value.CellFace.Z + 0.5f);
 			bool flag;
 			// Within 2.5 of a door of ids 56-58 the body is pushed forward each frame, scaled by
-			// dt. Within 1 the door is toggled. Doors other than 56 are left alone while
+			// dt. Within 1 the door is opened. Doors other than 56 are left alone while
 			// electrically connected.
 			if ((float)Vector3.Distance(m_componentBody.Position, vector) <= 2.5f) {
 				flag = terrainRaycastResult.HasValue;
@@ -278,7 +278,7 @@ namespace Game
                                 }
                             }
                             subsystemDoorBlockBehavior.OpenCloseDoor(terrainRaycastResult.Value.CellFace.X,
-                                terrainRaycastResult.Value.CellFace.Y, terrainRaycastResult.Value.CellFace.Z, !open);
+                                terrainRaycastResult.Value.CellFace.Y, terrainRaycastResult.Value.CellFace.Z, true);
                         } else {
                             return;
                         }
@@ -579,10 +579,10 @@ namespace Game
                         // skipped when they rest on a 168 block, so crops already on soil are not
                         // targeted again.
                         bool flag7 = ((cellValue == 261294 || cellValue == 260270) && iDList.Contains(261294) &&
-                                 !(Terrain.ExtractContents(
+                                 (Terrain.ExtractContents(
                                      this.m_subsystemTerrain.Terrain.GetCellValue(num, num2 - 1, num3)) == 168));
                         bool flag6 = cellValue == 179404 && iDList.Contains(179404) &&
-                                     !(Terrain.ExtractContents(
+                                     (Terrain.ExtractContents(
                                          this.m_subsystemTerrain.Terrain.GetCellValue(num, num2 - 1, num3)) == 168);
 						
                         for (int i2 = 0; i2 < iDList.Count; i2++) {

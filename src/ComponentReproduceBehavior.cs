@@ -91,9 +91,9 @@ namespace Game
                             }
                         }
                     }
-                    // Damage to any nearby body, or to this creature, stops the walk and ends the
-                    // breeding state.
-                    if (cb.Entity.FindComponent<ComponentHealth>().HealthChange < 0 || m_componentCreature.ComponentBody.Entity.FindComponent<ComponentHealth>().HealthChange < 0)
+                    // Damage to any nearby body with health, or to this creature, stops the walk and
+                    // ends the breeding state.
+                    if (cb.Entity.FindComponent<ComponentHealth>()?.HealthChange < 0 || m_componentCreature.ComponentBody.Entity.FindComponent<ComponentHealth>().HealthChange < 0)
                     {
                         pathFinding.Stop();
                         duration = 0;

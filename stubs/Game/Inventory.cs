@@ -60,7 +60,7 @@ namespace Game
 			valuesDictionary.SetValue("Slots", string.Join(";", m_slots.Select(s => s.Value + ":" + s.Count)));
 		}
 
-		public int GetSlotValue(int slotIndex) => slotIndex >= 0 && slotIndex < SlotsCount ? m_slots[slotIndex].Value : 0;
+		public int GetSlotValue(int slotIndex) => GetSlotCount(slotIndex) > 0 ? m_slots[slotIndex].Value : 0;
 
 		public int GetSlotCount(int slotIndex) => slotIndex >= 0 && slotIndex < SlotsCount ? m_slots[slotIndex].Count : 0;
 

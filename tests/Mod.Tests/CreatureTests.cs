@@ -73,6 +73,19 @@ namespace Mod.Tests
 		}
 
 		[Fact]
+		public void J30_FedCreatureNearAVehicleStaysInBreedingState()
+		{
+			TestWorld world = new TestWorld();
+			Entity pheasant = world.Add("Pheasant", new Vector3(0.5f, 64f, -2f));
+			world.Add("Cannon", new Vector3(3.5f, 64f, -2f));
+			world.Step();
+			world.Hold(999, 1);
+			Assert.True(world.Miner.Use(world.RayTo(Middle(pheasant))));
+			world.Run(1f);
+			Assert.InRange(pheasant.FindComponent<ComponentReproduceBehavior>().duration, 8.5f, 9.5f);
+		}
+
+		[Fact]
 		public void J31_CutterCutsAGoatOncePerRegrowth()
 		{
 			TestWorld world = new TestWorld();

@@ -148,6 +148,52 @@ namespace Mod.Tests
 		}
 
 		[Fact]
+		public void J15_FarmerSeeksRipeCropsOnGrassButNotOnSoil()
+		{
+			TestWorld w = new TestWorld();
+			Entity f = Npc(w, "Farmer", 5.5f, 5.5f);
+			// It tills (4, 63, 4) on its first step; the cotton is scanned after that soil.
+			w.Get<SubsystemTerrain>().ChangeCell(9, 64, 5, 179404);
+			w.Step();
+			Assert.Equal(new Vector3(9.5f, 64f, 5.5f), C<ComponentPathfinding>(f).Destination);
+			// On soil (fertilised, so its value is not the listed 168) the cotton is passed over.
+			w.Get<SubsystemTerrain>().ChangeCell(9, 63, 5, Terrain.MakeBlockValue(168, 0, SoilBlock.SetNitrogen(0, 1)));
+			w.Step();
+			Assert.Equal(new Vector3(4.5f, 63f, 4.5f), C<ComponentPathfinding>(f).Destination);
+		}
+
+		[Fact]
+		public void J15_FarmerStopsSowingWhenItsSeedsAndAshRunOut()
+		{
+			TestWorld w = new TestWorld();
+			// It stands on a 3x3 patch of soil, which its sweep covers in about 5 s.
+			for (int x = 4; x <= 6; x++)
+			{
+				for (int z = 4; z <= 6; z++)
+				{
+					w.Get<SubsystemTerrain>().ChangeCell(x, 63, z, 168);
+				}
+			}
+			ComponentNPCInventory inv = C<ComponentNPCInventory>(Npc(w, "Farmer", 5.5f, 5.5f, "Player"));
+			inv.AddSlotItems(0, Terrain.MakeBlockValue(173, 0, 6), 1);
+			inv.AddSlotItems(1, Terrain.MakeBlockValue(998, 0, 4), 1);
+			w.Run(6f);
+			Assert.Equal(0, inv.GetSlotCount(0));
+			Assert.Equal(0, inv.GetSlotCount(1));
+			int sown = 0, fertilised = 0;
+			for (int x = 4; x <= 6; x++)
+			{
+				for (int z = 4; z <= 6; z++)
+				{
+					sown += Cell(w, x, 64, z) == 204 ? 1 : 0;
+					fertilised += Cell(w, x, 63, z) != 168 ? 1 : 0;
+				}
+			}
+			Assert.Equal(1, sown);
+			Assert.Equal(1, fertilised);
+		}
+
+		[Fact]
 		public void J15_PlayerCampFarmerSowsAndFertilisesWithItsItems()
 		{
 			TestWorld w = new TestWorld();
@@ -181,8 +227,13 @@ namespace Mod.Tests
 			{
 				w.Step();
 			}
-			Assert.True(DoorBlock.GetOpen(Terrain.ExtractData(Cell(w, 5, 64, 3))));
-			Assert.True(Vector3.Distance(body.Position, new Vector3(5.5f, 64.5f, 3.5f)) <= 1f);
+			// It stays open while the NPC stands within 1 of it.
+			for (int i = 0; i < 5; i++)
+			{
+				Assert.True(DoorBlock.GetOpen(Terrain.ExtractData(Cell(w, 5, 64, 3))));
+				Assert.True(Vector3.Distance(body.Position, new Vector3(5.5f, 64.5f, 3.5f)) <= 1f);
+				w.Step();
+			}
 		}
 
 		[Fact]

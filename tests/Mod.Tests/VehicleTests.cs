@@ -150,6 +150,22 @@ namespace Mod.Tests
 		}
 
 		[Fact]
+		public void J24_CannonLeftWhileAimingStopsAimingAndMovesAgain()
+		{
+			TestWorld world = new TestWorld();
+			Entity cannon = Ride(world, "Cannon", new Vector3(0.5f, 64f, -3f));
+			ComponentVehicle vehicle = cannon.FindComponent<ComponentVehicle>(true);
+			world.Step();
+			Input(world, Vector3.Zero, new Vector3(0f, 0.1f, -1f));
+			world.Step();
+			Assert.Equal(1f / 666f, vehicle.Speed, 5);
+			world.Player.ComponentRider.StartDismounting();
+			world.Run(1f);
+			Assert.Equal(1f, vehicle.Speed, 4);
+			Assert.Equal(1f, vehicle.TurnSpeed, 4);
+		}
+
+		[Fact]
 		public void J25_GroundedVehicleDrivesAndTurnsButOnlyDriftsInAir()
 		{
 			TestWorld world = new TestWorld();
