@@ -222,15 +222,15 @@ namespace Game
 						}
 					}
 				}
-				// Result and remains are only granted when a slot can accept the result;
-				// ingredients are removed either way.
-				if (ComponentInventoryBase.FindAcquireSlotForItem(componentInventory, recipe.ResultValue) >= 0)
+				// What of the result doesn't fit in the inventory is dropped with the remains.
+				int num2 = ComponentInventoryBase.AcquireItems(componentInventory, recipe.ResultValue, recipe.ResultCount);
+				if (num2 > 0)
 				{
-					ComponentInventoryBase.AcquireItems(componentInventory, recipe.ResultValue, recipe.ResultCount);
-					for (int k = 0; k < recipe.RemainsCount; k++)
-					{
-						sub.AddPickable(recipe.RemainsValue, 1, miner.ComponentCreature.ComponentBody.Position + new Vector3(0f, 1f, 0f));
-					}
+					sub.AddPickable(recipe.ResultValue, num2, miner.ComponentCreature.ComponentBody.Position + new Vector3(0f, 1f, 0f));
+				}
+				for (int k = 0; k < recipe.RemainsCount; k++)
+				{
+					sub.AddPickable(recipe.RemainsValue, 1, miner.ComponentCreature.ComponentBody.Position + new Vector3(0f, 1f, 0f));
 				}
 			}
 			return true;

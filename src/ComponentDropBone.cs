@@ -88,7 +88,7 @@ namespace Game
                     {
                         // Block 999 with data 1 is NCFodderBlock's Bone entry, so that enum order
                         // must stay fixed.
-                        this.m_subsystemPickables.AddPickable(Terrain.MakeBlockValue(999, 0, 1), 1, m_componentCreature.ComponentBody.Position, new Vector3?(), new Matrix?());
+                        this.m_subsystemPickables.AddPickable(Terrain.MakeBlockValue(999, 0, 1), 1, vector, new Vector3?(), new Matrix?());
                     }
                     // Without this flag, every later Update would drop another batch.
                     dropped = true;

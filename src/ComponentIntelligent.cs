@@ -295,11 +295,11 @@ namespace Game
 			// limit.
 			base.Project.FindSubsystem<SubsystemBodies>().FindBodiesInArea(new Vector2(this.m_componentCreature.ComponentBody.Position.X, this.m_componentCreature.ComponentBody.Position.Z) - new Vector2(7f), new Vector2(this.m_componentCreature.ComponentBody.Position.X, this.m_componentCreature.ComponentBody.Position.Z) + new Vector2(7f), dynamicArray);
 			foreach(ComponentBody componentBody in dynamicArray) {
-				// Players, other NPCs of this type and members of the player herd are never
-				// hunted. Every other body in range is passed to Attack, so the last one attacked
-				// wins.
+				// Players, other NPCs of this type, members of the player herd and bodies that are
+				// not living creatures are never hunted. Every other body in range is passed to
+				// Attack, so the last one attacked wins.
 				if(componentBody.Entity.FindComponent<ComponentPlayer>() == null && componentBody.Entity.FindComponent<ComponentIntelligent>() == null) {
-					if(componentBody.Entity.FindComponent<ComponentHerdBehavior>()?.HerdName != "Player") {
+					if(componentBody.Entity.FindComponent<ComponentHerdBehavior>()?.HerdName != "Player" && componentBody.Entity.FindComponent<ComponentCreature>()?.ComponentHealth.Health > 0f) {
 						m_componentChaseBehavior.Attack(componentBody.Entity.FindComponent<ComponentCreature>(), 20f, 20f, true);
 					}
 				}
@@ -362,9 +362,9 @@ namespace Game
 				this.m_ChargeTime = ((this.m_distance <= 3) ? this.m_random.Float(3f, 4f) : this.m_random.Float(5f, 7f));
 			}
 			// slot1 stays -1 when no ammunition is found. A player-camp NPC with no matching item
-			// leaves value unchanged, and value is 0 after any shot, so the Aiming call below is
-			// skipped.
+			// leaves value at 0, so the Aiming call below is skipped.
 			int slot1 = -1;
+			this.value = 0;
 			if (this.camp == "Player") {
 				int i = 0;
 				while (i < m_componentNPCInventory.SlotsCount) {
@@ -567,9 +567,9 @@ namespace Game
             for (int x = -6; x <= 6; x++) {
                 for (int y = -6; y <= 6; y++) {
                     for (int z = -6; z <= 6; z++) {
-                        int num = (int) this.m_componentBody.Position.X + x;
+                        int num = Terrain.ToCell(this.m_componentBody.Position.X) + x;
                         int num2 = (int) this.m_componentBody.Position.Y + y;
-                        int num3 = (int) this.m_componentBody.Position.Z + z;
+                        int num3 = Terrain.ToCell(this.m_componentBody.Position.Z) + z;
                         int cellValue = m_subsystemTerrain.Terrain.GetCellValue(num, num2, num3);
                         int cellValue2 =
                             this.m_subsystemTerrain.Terrain.GetCellValue(num, num2 + 1,
@@ -589,7 +589,7 @@ namespace Game
                             // Matching is on the full cell value, data included, except for the
                             // 168 rule, which matches on contents only. The last match in the
                             // 13x13x13 scan sets the destination.
-                            if ((cellValue == iDList[i2] && !flag7 && !flag6) ||
+                            if ((cellValue == iDList[i2] && cellValue != 168 && !flag7 && !flag6) ||
                                 (iDList.Contains(168) && Terrain.ExtractContents(cellValue) == 168 && !flag4)) {
                                 pathfinding.SetDestination(new Vector3(num + 0.5f, num2, num3 + 0.5f),
                                     m_componentBody.Entity.FindComponent<ComponentLocomotion>().WalkSpeed, 5f, 0,
@@ -617,8 +617,8 @@ namespace Game
 				int data = Terrain.ExtractData(id);
 				foreach(int board in iDList) {
 					if(id == board) {
-						// Listed cells are destroyed without drops, so the NPC gains nothing by
-						// digging.
+						// Listed cells are destroyed with their drops, which the NPC can then
+						// collect.
 						m_subsystemTerrain.DestroyCell(1, x0, y0+z, z0, 0, false, false);
 						m_subsystemSoundMaterials.PlayImpactSound(id, new Vector3(x0, y0+z, z0), 2);
 					}
@@ -761,11 +761,9 @@ namespace Game
 					coord2 = new Point2(0, 0);
 					break;
 			}
-			// The (int) cast truncates toward zero. On negative coordinates this is the cell one
-			// step toward the origin, not the cell containing the body.
-			this.x0 = (int)this.m_componentBody.Position.X + coord2.X;
+			this.x0 = Terrain.ToCell(this.m_componentBody.Position.X) + coord2.X;
 			this.y0 = (int)this.m_componentBody.Position.Y;
-			this.z0 = (int)this.m_componentBody.Position.Z + coord2.Y;
+			this.z0 = Terrain.ToCell(this.m_componentBody.Position.Z) + coord2.Y;
 		}
 	}
 }

@@ -78,7 +78,7 @@ namespace Game
                     if (cb != m_componentCreature.ComponentBody && cBehavior != null)
                     {
                         GameEntitySystem.Entity body = GetCub(cb, cBehavior);
-                        if (body != null && cBehavior.duration > 0)
+                        if (body != null && duration > 0 && cBehavior.duration > 0)
                         {
                             pathFinding.SetDestination(cb.Position, m_componentCreature.ComponentBody.Entity.FindComponent<ComponentLocomotion>().WalkSpeed, 5f, 0, true, false, true, null);
                             // Breeding needs the pair within 1.75 and one of them down to 1 second

@@ -71,8 +71,10 @@ namespace Game
 
 		public void Update(float dt)
 		{
+			// A request left by a rider who got off is dropped, so it doesn't fire later.
 			if (m_componentMount.Rider == null)
 			{
+				vect = Vector3.Zero;
 				return;
 			}
 			ComponentMiner componentMiner = m_componentMount.Rider.Entity.FindComponent<ComponentMiner>(throwOnError: true);

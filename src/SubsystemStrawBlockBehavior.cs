@@ -50,9 +50,8 @@ namespace Game
       bool isWild1 = RyeBlock.GetIsWild(data);
       int size2 = CottonBlock.GetSize(data);
       bool isWild2 = CottonBlock.GetIsWild(data);
-      // The same data bits are read through both the rye and cotton layouts, so either reading can
-      // pass the test.
-      if ((isWild1 && size1 > 2) || (!isWild1 && size1 >= 4) || (isWild2 && size2 == 2) || (!isWild2 && size2 == 2))
+      // Rye data is read through the rye layout and cotton data through the cotton layout.
+      if (Terrain.ExtractContents(value) == 174 ? (isWild1 && size1 > 2) || (!isWild1 && size1 >= 4) : (isWild2 && size2 == 2) || (!isWild2 && size2 == 2))
       {
         // Int(0, 2) gives the number of straw items, so a ripe crop may drop none.
         int num = m_random.Int(0, 2);

@@ -211,7 +211,7 @@ namespace Game
 
 		public bool IsChecked { get; set; }
 
-		public bool IsClicked => m_clickFrame == FrameIndex;
+		public bool IsClicked => m_clickFrame == FrameIndex && IsEnabled;
 
 		/// <summary>
 		/// The host's part: an enabled button reads as clicked through the next step.

@@ -67,7 +67,8 @@ namespace Mod.Tests
 			Pickable[] remains = world.Get<SubsystemPickables>().Pickables.ToArray();
 			Assert.Equal(10, remains.Length);
 			Assert.All(remains, p => Assert.True(p.Value == 90 && p.Count == 1 && Vector3.Distance(p.Position, world.PlayerBody.Position) < 2f));
-			// With every slot still full after the ingredients are taken, no sword is given.
+			// With every slot still full after the ingredients are taken, the sword is dropped beside
+			// the player.
 			for (int i = 0; i < world.Inventory.SlotsCount; i++)
 			{
 				world.Hold(3, 40, i);
@@ -75,6 +76,7 @@ namespace Mod.Tests
 			Give(world, 21, 3, 23, 2, 40, 4);
 			Craft(world, 1000);
 			Assert.Equal(0, world.Count(1000));
+			Assert.Single(world.Get<SubsystemPickables>().Pickables, p => p.Value == 1000 && Vector3.Distance(p.Position, world.PlayerBody.Position) < 2f);
 		}
 	}
 }

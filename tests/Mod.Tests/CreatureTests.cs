@@ -29,6 +29,8 @@ namespace Mod.Tests
 			world.Run(0.2f);
 			int bones = Pickables(world, bone);
 			Assert.InRange(bones, 2, 3);
+			// They are scattered around the corpse, not dropped at its position.
+			Assert.DoesNotContain(world.Get<SubsystemPickables>().Pickables, p => p.Position == goat.FindComponent<ComponentBody>().Position);
 			world.Run(5f);
 			Assert.Equal(bones, Pickables(world, bone));
 		}
@@ -65,11 +67,19 @@ namespace Mod.Tests
 			Entity cub = Assert.Single(world.Project.Entities, e => e.ValuesDictionary.DatabaseObject.Name == "Pheasant_Cub");
 			Assert.True(Vector3.Distance(Middle(pheasants[0]), Middle(cub)) < 2.5f);
 			Assert.Equal(new[] { 0f, 0f }, states.Select(s => s.duration));
-			world.Miner.Use(world.RayTo(Middle(pheasants[0])));
-			world.Miner.Use(world.RayTo(Middle(pheasants[1])));
+			// Damage while a fed pair waits side by side ends the breeding state of both, with no cub.
+			world = new TestWorld();
+			pheasants = new[] { world.Add("Pheasant", new Vector3(0.5f, 64f, -2f)), world.Add("Pheasant", new Vector3(1.5f, 64f, -2f)) };
+			states = pheasants.Select(p => p.FindComponent<ComponentReproduceBehavior>()).ToArray();
+			world.Step();
+			world.Hold(999, 2);
+			Assert.True(world.Miner.Use(world.RayTo(Middle(pheasants[0]))));
+			Assert.True(world.Miner.Use(world.RayTo(Middle(pheasants[1]))));
+			world.Run(1f);
 			pheasants[0].FindComponent<ComponentHealth>().Injure(0.1f, null, false);
 			world.Step();
 			Assert.Equal(new[] { 0f, 0f }, states.Select(s => s.duration));
+			Assert.DoesNotContain(world.Project.Entities, e => e.ValuesDictionary.DatabaseObject.Name == "Pheasant_Cub");
 		}
 
 		[Fact]

@@ -87,9 +87,10 @@ namespace Mod.Tests
 			Assert.Equal(new[] { 0, 1, 2 }, seen.OrderBy(n => n));
 			Assert.All(pickables, p => Assert.Equal(Straw, p.Value));
 			pickables.Clear();
+			// Unripe rye of size 1 or 2 drops none.
 			for (int i = 0; i < 20; i++)
 			{
-				terrain.ChangeCell(0, 64, -2, Terrain.MakeBlockValue(174, 0, 1));
+				terrain.ChangeCell(0, 64, -2, Terrain.MakeBlockValue(174, 0, 1 + i % 2));
 				terrain.ChangeCell(0, 64, -2, 0);
 			}
 			Assert.Empty(pickables);

@@ -96,7 +96,9 @@ namespace Mod.Tests
 			interact.Value = 996;
 			interact.Count = 30;
 			Press(world, world.ModalWidget<MerchantWidget>().buy);
-			// The list opens on the first category; one step left lists all of them.
+			// The list opens on the first category; one step left lists all of them, and a second
+			// press there does nothing.
+			Press(world, world.ModalWidget<ItemListDialog>().ArrowLeftButton);
 			Press(world, world.ModalWidget<ItemListDialog>().ArrowLeftButton);
 			ListPanelWidget list = world.ModalWidget<ItemListDialog>().Children.Find<ListPanelWidget>("ListSelectionDialog.List");
 			Assert.All(list.Items, i => Assert.True(PriceListManager.GetPrice((int)i, 2) > 0));
@@ -107,6 +109,8 @@ namespace Mod.Tests
 			Assert.Equal((999, 1), (merchant.purchaseValue, merchant.purchaseCount));
 			Press(world, world.ModalWidget<MerchantWidget>().count);
 			CountEditDialog dialog = world.ModalWidget<CountEditDialog>();
+			// A digit at 0 doesn't go down.
+			Press(world, dialog.downButton3);
 			Press(world, dialog.upButton3);
 			Press(world, dialog.upButton4);
 			Press(world, dialog.upButton4);

@@ -111,6 +111,16 @@ namespace Mod.Tests
 			w.Run(1f);
 			Assert.Empty(w.Get<SubsystemProjectiles>().Projectiles);
 			Assert.Equal(10, C<ComponentNPCInventory>(h).GetSlotCount(3));
+			// Bolts taken out during the cooldown leave the crossbow nothing to fire when it ends.
+			w = new TestWorld();
+			h = Npc(w, "Hunter2", 20.5f, 20.5f, "Player");
+			C<ComponentNPCInventory>(h).AddSlotItems(3, Terrain.MakeBlockValue(192, 0, 5), 2);
+			C<ComponentChaseBehavior>(h).Attack(C<ComponentCreature>(Npc(w, "Goat", 20.5f, 26.5f)), 20f, 20f, true);
+			w.Step();
+			w.Step();
+			C<ComponentNPCInventory>(h).RemoveSlotItems(3, 1);
+			w.Run(5f);
+			Assert.Single(w.Get<SubsystemAudio>().Sounds, "Audio/CrossbowBoing");
 		}
 
 		[Fact]
@@ -125,6 +135,11 @@ namespace Mod.Tests
 			w.Step();
 			Assert.Null(C<ComponentChaseBehavior>(h).m_target);
 			Entity goat = Npc(w, "Goat", 20.5f, 26.5f);
+			w.Step();
+			Assert.Same(C<ComponentCreature>(goat), C<ComponentChaseBehavior>(h).m_target);
+			// A vehicle and a corpse in range are not hunted.
+			Npc(w, "Cannon", 22.5f, 22.5f);
+			C<ComponentHealth>(Npc(w, "Goat", 18.5f, 22.5f)).Injure(1f, null, true);
 			w.Step();
 			Assert.Same(C<ComponentCreature>(goat), C<ComponentChaseBehavior>(h).m_target);
 		}
@@ -145,6 +160,13 @@ namespace Mod.Tests
 			Pickable arrow = w.Get<SubsystemPickables>().AddPickable(192, 1, new Vector3(25.5f, 64f, 20.5f));
 			w.Step();
 			Assert.Equal(arrow.Position, C<ComponentPathfinding>(h).Destination);
+			// At negative coordinates the sweep and the search are around the cell the farmer stands
+			// in, so cotton 7 cells away is out of reach.
+			w.Get<SubsystemTerrain>().ChangeCell(1, 64, -6, 179404);
+			f = Npc(w, "Farmer", -5.5f, -5.5f);
+			w.Step();
+			Assert.Equal(168, Cell(w, -7, 63, -7));
+			Assert.Equal(new Vector3(-6.5f, 63f, -6.5f), C<ComponentPathfinding>(f).Destination);
 		}
 
 		[Fact]
@@ -156,8 +178,8 @@ namespace Mod.Tests
 			w.Get<SubsystemTerrain>().ChangeCell(9, 64, 5, 179404);
 			w.Step();
 			Assert.Equal(new Vector3(9.5f, 64f, 5.5f), C<ComponentPathfinding>(f).Destination);
-			// On soil (fertilised, so its value is not the listed 168) the cotton is passed over.
-			w.Get<SubsystemTerrain>().ChangeCell(9, 63, 5, Terrain.MakeBlockValue(168, 0, SoilBlock.SetNitrogen(0, 1)));
+			// On soil the cotton is passed over, and so is that soil, which has a crop on it.
+			w.Get<SubsystemTerrain>().ChangeCell(9, 63, 5, 168);
 			w.Step();
 			Assert.Equal(new Vector3(4.5f, 63f, 4.5f), C<ComponentPathfinding>(f).Destination);
 		}

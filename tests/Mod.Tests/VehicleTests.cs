@@ -117,6 +117,16 @@ namespace Mod.Tests
 			Fire(world, new Vector3(1f, 0f, 0f));
 			Assert.Equal(2, Count(schooner, 1));
 			Assert.Equal("右舷没有可用的火炮", world.Player.ComponentGui.Messages.Last());
+			// A rider who gets off while aiming leaves no broadside to fire when next aboard.
+			world.Run(4f);
+			Input(world, Vector3.Zero, new Vector3(-1f, 0f, 0f));
+			world.Step();
+			world.Player.ComponentRider.StartDismounting();
+			Input(world, Vector3.Zero);
+			world.Run(1f);
+			world.Player.ComponentRider.StartMounting(schooner.FindComponent<ComponentMount>(true));
+			world.Run(0.5f);
+			Assert.Equal(2, Count(schooner, 1));
 		}
 
 		[Fact]

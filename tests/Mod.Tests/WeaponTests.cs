@@ -80,6 +80,11 @@ namespace Mod.Tests
 		public void J8_FarBoomerangTurnsIntoPickableFlyingBack()
 		{
 			TestWorld world = new TestWorld();
+			// Other bodies in the world don't add to the pull back.
+			for (int i = 0; i < 20; i++)
+			{
+				world.Add("Goat", new Vector3(30.5f + i, 64f, 30.5f));
+			}
 			SubsystemProjectiles projectiles = world.Get<SubsystemProjectiles>();
 			ComponentCreature thrower = world.Miner.ComponentCreature;
 			Projectile near = projectiles.FireProjectile(1004, new Vector3(0.5f, 65f, -4.5f), new Vector3(0f, 0f, -1f), Vector3.Zero, thrower);
