@@ -195,7 +195,10 @@ namespace Game
 			componentSummonBehavior.m_isEnabled = (camp == "Player");
 			componentSpawn.AutoDespawn = !(camp == "Player");
 			componentCollectDrops.enable = !string.IsNullOrEmpty(findDrops);
-			
+			// A dead NPC does no more work.
+			if (m_componentCreature.ComponentHealth.Health <= 0f) {
+				return;
+			}
 			if(this.canSow || this.canUseRake || !string.IsNullOrEmpty(this.digBlocks)) {
 				UpdateCoord();
 			}

@@ -76,12 +76,12 @@ namespace Game
                     m_subsystemPickables.AddPickable(proj.Value, 1, proj.Position, new Vector3?(proj.Velocity), null);
                     proj.ToRemove = true;
                 }
-                // The pull on returning pickables runs once per projectile, for its owner's body.
+                // The pull on returning pickables runs once per boomerang, for its owner's body.
                 foreach (ComponentBody body in m_subsystemBodies.m_componentBodies)
                 {
                     foreach (Pickable pick in m_subsystemPickables.Pickables)
                     {
-                        if (Terrain.ExtractContents(pick.Value) == 1004 && body == proj.Owner.ComponentBody)
+                        if (Terrain.ExtractContents(pick.Value) == 1004 && body == proj.Owner.ComponentBody && Terrain.ExtractContents(proj.Value) == 1004)
                         {
                             // With dt 0.05 and vel of length 10, this adds a speed of 5 per pass.
                             pick.Velocity = pick.Velocity + dt * 10f * vel;

@@ -262,11 +262,15 @@ namespace Mod.Tests
 		public void J17_DeadFarmerDropsOneSackAfterItsCorpseTime()
 		{
 			TestWorld w = new TestWorld();
+			w.Get<SubsystemTerrain>().ChangeCell(4, 64, 4, 261294);
 			C<ComponentHealth>(Npc(w, "Farmer", 5.5f, 5.5f)).Injure(1f, null, true);
 			C<ComponentHealth>(Npc(w, "Vagrant", 10.5f, 5.5f)).Injure(1f, null, true);
 			List<Pickable> pickables = w.Get<SubsystemPickables>().Pickables;
 			w.Run(9.9f);
 			Assert.Empty(pickables);
+			// The corpse neither digs nor tills.
+			Assert.Equal(261294, Cell(w, 4, 64, 4));
+			Assert.Equal(8, Cell(w, 4, 63, 4));
 			w.Run(3f);
 			Pickable sack = Assert.Single(pickables);
 			Assert.Equal(Terrain.MakeBlockValue(998, 0, 6), sack.Value);

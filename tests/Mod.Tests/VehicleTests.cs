@@ -229,10 +229,15 @@ namespace Mod.Tests
 			Assert.True(body.Position.Z < -7f);
 			Assert.True(System.MathF.Abs(body.Matrix.Forward.X) > 0.05f);
 			Input(world, Vector3.Zero);
-			damage.Damage(0.7f);
+			// Below two thirds of its hitpoints it floats lower, below a third it sinks.
+			float afloat = body.ImmersionFactor;
+			damage.Damage(0.4f);
+			world.Run(2f);
+			Assert.True(body.ImmersionFactor > afloat + 0.1f);
+			damage.Damage(0.3f);
 			world.Run(5f);
 			Assert.Equal(1.15f, body.Density);
-			Assert.Single(world.Get<SubsystemAudio>().Sounds, "Audio/Sinking");
+			Assert.Equal(2, world.Get<SubsystemAudio>().Sounds.Count(s => s == "Audio/Sinking"));
 			Assert.True(body.ImmersionFactor > 0.95f);
 			Assert.True(damage.Hitpoints < 0.3f);
 			Assert.Null(world.Player.ComponentRider.Mount);

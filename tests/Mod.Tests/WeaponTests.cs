@@ -99,6 +99,10 @@ namespace Mod.Tests
 			Assert.InRange(distance, 10f, 16f);
 			world.Run(0.2f);
 			Assert.True(Vector3.Distance(pickable.Position, world.PlayerBody.Position) < distance - 2f);
+			// Another of the thrower's projectiles, shot to the side, doesn't push it off course.
+			projectiles.FireProjectile(23, new Vector3(0.5f, 66f, 0.5f), new Vector3(30f, 15f, 0f), Vector3.Zero, thrower);
+			world.Run(0.3f);
+			Assert.InRange(pickable.Position.X, 0f, 1f);
 		}
 	}
 }
