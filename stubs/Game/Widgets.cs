@@ -214,7 +214,8 @@ namespace Game
 		public bool IsClicked => m_clickFrame == FrameIndex && IsEnabled;
 
 		/// <summary>
-		/// The host's part: an enabled button reads as clicked through the next step.
+		/// The host's part: an enabled button reads as clicked through the next step, while it stays
+		/// enabled.
 		/// </summary>
 		public void Click()
 		{
