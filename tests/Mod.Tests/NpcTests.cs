@@ -74,14 +74,14 @@ namespace Mod.Tests
 		}
 
 		/// <summary>
-		/// A hunter of the camp, holding its bow with 10 arrows in NPC slot 3, chasing a goat the
-		/// distance away; one step run.
+		/// A hunter of the camp, holding its weapon with its ammunition (10 arrows unless given) in
+		/// NPC slot 3, chasing a goat the distance away; one step run.
 		/// </summary>
-		static (TestWorld, Entity, ComponentCreature) Archer(string camp, float distance)
+		static (TestWorld, Entity, ComponentCreature) Archer(string camp, float distance, string template = "Hunter", int ammo = 192, int count = 10)
 		{
 			TestWorld w = new TestWorld();
-			Entity h = Npc(w, "Hunter", 20.5f, 5.5f, camp);
-			C<ComponentNPCInventory>(h).AddSlotItems(3, 192, 10);
+			Entity h = Npc(w, template, 20.5f, 5.5f, camp);
+			C<ComponentNPCInventory>(h).AddSlotItems(3, ammo, count);
 			ComponentCreature goat = C<ComponentCreature>(Npc(w, "Goat", 20.5f, 5.5f + distance));
 			C<ComponentChaseBehavior>(h).Attack(goat, 20f, 20f, true);
 			w.Step();
@@ -112,11 +112,7 @@ namespace Mod.Tests
 			Assert.Empty(w.Get<SubsystemProjectiles>().Projectiles);
 			Assert.Equal(10, C<ComponentNPCInventory>(h).GetSlotCount(3));
 			// Bolts taken out during the cooldown leave the crossbow nothing to fire when it ends.
-			w = new TestWorld();
-			h = Npc(w, "Hunter2", 20.5f, 20.5f, "Player");
-			C<ComponentNPCInventory>(h).AddSlotItems(3, Terrain.MakeBlockValue(192, 0, 5), 2);
-			C<ComponentChaseBehavior>(h).Attack(C<ComponentCreature>(Npc(w, "Goat", 20.5f, 26.5f)), 20f, 20f, true);
-			w.Step();
+			(w, h, _) = Archer("Player", 6f, "Hunter2", Terrain.MakeBlockValue(192, 0, 5), 2);
 			w.Step();
 			C<ComponentNPCInventory>(h).RemoveSlotItems(3, 1);
 			w.Run(5f);
