@@ -34,7 +34,7 @@ namespace Game
 
 		private ComponentNPCInventory m_componentNPCInventory;
 
-		private ComponentInventory Inventory0;
+		private ComponentInventory m_componentInventory;
 
 		private SubsystemTerrain m_subsystemTerrain;
 
@@ -56,7 +56,7 @@ namespace Game
 
 		private SubsystemGameInfo m_subsystemGameInfo;
 
-		private SubsystemStrawBlockBehavior sub;
+		private SubsystemStrawBlockBehavior m_subsystemStrawBlockBehavior;
 
 		private int x0;
 
@@ -127,7 +127,7 @@ namespace Game
 			
 			m_subsystemSoundMaterials = base.Project.FindSubsystem<SubsystemSoundMaterials>(true);
 			
-			Inventory0 = base.Entity.FindComponent<ComponentInventory>(true);
+			m_componentInventory = base.Entity.FindComponent<ComponentInventory>(true);
 			
 			m_subsystemTime = base.Project.FindSubsystem<SubsystemTime>(true);
 
@@ -135,7 +135,7 @@ namespace Game
 
 		    m_subsystemGameInfo = base.Project.FindSubsystem<SubsystemGameInfo>(true);
 
-			sub = base.Project.FindSubsystem<SubsystemStrawBlockBehavior>(true);
+			m_subsystemStrawBlockBehavior = base.Project.FindSubsystem<SubsystemStrawBlockBehavior>(true);
 			
 			this.SowMode = 1;
 			
@@ -204,10 +204,10 @@ namespace Game
 			}
 			// x0, y0 and z0 are updated only when sowing, tilling or digging is enabled. Otherwise
 			// they stay at their last values, which start at 0.
-			int cellValue = m_subsystemTerrain.Terrain.GetCellValue(x0, y0+1, z0);
-			int cellValue2 = m_subsystemTerrain.Terrain.GetCellValue(x0, y0, z0);
-			int id = Terrain.ExtractContents(cellValue);
-			int id2 = Terrain.ExtractContents(cellValue2);
+			int aboveValue = m_subsystemTerrain.Terrain.GetCellValue(x0, y0+1, z0);
+			int cellValue = m_subsystemTerrain.Terrain.GetCellValue(x0, y0, z0);
+			int aboveContents = Terrain.ExtractContents(aboveValue);
+			int cellContents = Terrain.ExtractContents(cellValue);
 			if(this.canUseBow || this.canUseCrossbow || this.canUseMusket || this.canUseThrowables) {
 				RemoteAttack();
 			}
@@ -215,10 +215,10 @@ namespace Game
 				HuntForTargets();
 			}
 			if(this.canUseRake) {
-				Hoe(id2);
+				Hoe(cellContents);
 			}
 			if(this.canSow) {
-				Sow(cellValue, cellValue2, id, id2);
+				Sow(aboveValue, cellValue, aboveContents, cellContents);
 			}
 			if(this.canUseThrowables) {
 				AutoLoadThrowables();
@@ -243,40 +243,30 @@ namespace Game
 		public void OpenDoor(float dt) {
 			SubsystemDoorBlockBehavior subsystemDoorBlockBehavior = m_subsystemTerrain.Project.FindSubsystem<SubsystemDoorBlockBehavior>();
 			Ray3 ray = new Ray3(m_componentBody.Position, this.m_componentBody.Matrix.Forward);
-			Ray3 ray2 = new Ray3(m_componentBody.Position, -this.m_componentBody.Matrix.Forward);
+			Ray3 backRay = new Ray3(m_componentBody.Position, -this.m_componentBody.Matrix.Forward);
 			TerrainRaycastResult? terrainRaycastResult = m_componentBody.Entity.FindComponent<ComponentMiner>().Raycast<TerrainRaycastResult>(ray, RaycastMode.Gathering, true, true, true);
-			TerrainRaycastResult? terrainRaycastResult2 = m_componentBody.Entity.FindComponent<ComponentMiner>().Raycast<TerrainRaycastResult>(ray2, RaycastMode.Gathering, true, true, true);
+			TerrainRaycastResult? backRaycastResult = m_componentBody.Entity.FindComponent<ComponentMiner>().Raycast<TerrainRaycastResult>(backRay, RaycastMode.Gathering, true, true, true);
 			// Door handling needs both the forward and the backward ray to hit terrain, even
 			// though only the forward hit is used.
-			if (!terrainRaycastResult.HasValue || !terrainRaycastResult2.HasValue) {
+			if (!terrainRaycastResult.HasValue || !backRaycastResult.HasValue) {
 				return;
 			}
 			int cellValue = this.m_subsystemTerrain.Terrain.GetCellValue(terrainRaycastResult.Value.CellFace.X, terrainRaycastResult.Value.CellFace.Y, terrainRaycastResult.Value.CellFace.Z);
-			int cellValue2 = this.m_subsystemTerrain.Terrain.GetCellValue(terrainRaycastResult2.Value.CellFace.X, terrainRaycastResult2.Value.CellFace.Y, terrainRaycastResult2.Value.CellFace.Z);
-			Vector3 vector = new Vector3(terrainRaycastResult.Value.CellFace.X + 0.5f, terrainRaycastResult.Value.CellFace.Y + 0.5f, terrainRaycastResult.Value.CellFace.Z + 0.5f);
-			Vector3 vector2 = new Vector3(terrainRaycastResult2.Value.CellFace.X + 0.5f, terrainRaycastResult2.Value.CellFace.Y + 0.5f, terrainRaycastResult2.Value.CellFace.Z + 0.5f);
-			bool flag;
+			Vector3 doorCenter = new Vector3(terrainRaycastResult.Value.CellFace.X + 0.5f, terrainRaycastResult.Value.CellFace.Y + 0.5f, terrainRaycastResult.Value.CellFace.Z + 0.5f);
 			// Within 2.5 of a door of ids 56-58 the body is pushed forward each frame, scaled by
 			// dt. Within 1 the door is opened. Doors other than 56 are left alone while
 			// electrically connected.
-			if ((float)Vector3.Distance(m_componentBody.Position, vector) <= 2.5f) {
-				flag = terrainRaycastResult.HasValue;
-				if (flag) {
-                    if (((Terrain.ExtractContents((int)cellValue) == 56) ||
-                         (Terrain.ExtractContents((int)cellValue) == 57)) ||
-                        (Terrain.ExtractContents((int)cellValue) == 58)) {
+			if (Vector3.Distance(m_componentBody.Position, doorCenter) <= 2.5f) {
+				if (terrainRaycastResult.HasValue) {
+                    if (Terrain.ExtractContents(cellValue) == 56 ||
+                        Terrain.ExtractContents(cellValue) == 57 ||
+                        Terrain.ExtractContents(cellValue) == 58) {
                         m_componentBody.Velocity += dt * 10f * this.m_componentBody.Matrix.Forward;
-                        flag = ((float)Vector3.Distance(m_componentBody.Position, vector) <= 1f);
-                        if (flag) {
-                            bool open = DoorBlock.GetOpen(Terrain.ExtractData((int) cellValue));
-                            flag = (Terrain.ExtractContents((int) cellValue) != 56);
-                            if (flag) {
-                                bool flag2 =
-                                    subsystemDoorBlockBehavior.IsDoorElectricallyConnected(terrainRaycastResult.Value
+                        if (Vector3.Distance(m_componentBody.Position, doorCenter) <= 1f) {
+                            if (Terrain.ExtractContents(cellValue) != 56) {
+                                if (subsystemDoorBlockBehavior.IsDoorElectricallyConnected(terrainRaycastResult.Value
                                         .CellFace.X, terrainRaycastResult.Value.CellFace.Y,
-                                        terrainRaycastResult.Value.CellFace.Z);
-                                flag = flag2;
-                                if (flag) {
+                                        terrainRaycastResult.Value.CellFace.Z)) {
                                     return;
                                 }
                             }
@@ -315,10 +305,10 @@ namespace Game
 				// hand is empty. The last slot is never scanned as a source. The whole stack
 				// moves, and the method returns after the first move.
 				if(m_componentNPCInventory.m_slots[m_componentNPCInventory.SlotsCount-1].Count == 0) {
-					if(Inventory0.m_slots[0].Value == 0) {
+					if(m_componentInventory.m_slots[0].Value == 0) {
 						if(BlocksManager.Blocks[Terrain.ExtractContents(m_componentNPCInventory.m_slots[i].Value)].Behaviors.Contains("ThrowableBlockBehavior")) {
-							Inventory0.m_slots[0].Value = m_componentNPCInventory.m_slots[i].Value;
-							Inventory0.m_slots[0].Count = m_componentNPCInventory.m_slots[i].Count;
+							m_componentInventory.m_slots[0].Value = m_componentNPCInventory.m_slots[i].Value;
+							m_componentInventory.m_slots[0].Count = m_componentNPCInventory.m_slots[i].Count;
 							m_componentNPCInventory.m_slots[i].Count = 0;
 							m_componentNPCInventory.m_slots[i].Value = 0;
 							return;
@@ -329,7 +319,7 @@ namespace Game
 		}
 		
 		public void RemoteAttack() {
-			int cellValue = base.Entity.FindComponent<ComponentInventory>().m_slots[0].Value;
+			int heldValue = base.Entity.FindComponent<ComponentInventory>().m_slots[0].Value;
 			if (this.m_componentChaseBehavior.m_target == null) {
 				return;
 			}
@@ -338,9 +328,9 @@ namespace Game
 			}
 			this.m_distance = Vector3.Distance(this.m_componentBody.Position, this.m_componentChaseBehavior.m_target.ComponentBody.Position);
 			ComponentHerdBehavior componentHerdBehavior = this.m_componentCreature.ComponentBody.Entity.FindComponent<ComponentHerdBehavior>();
-			ComponentHerdBehavior componentHerdBehavior2 = (this.m_componentChaseBehavior.m_target != null) ? this.m_componentChaseBehavior.m_target.ComponentBody.Entity.FindComponent<ComponentHerdBehavior>() : null;
+			ComponentHerdBehavior targetHerdBehavior = (this.m_componentChaseBehavior.m_target != null) ? this.m_componentChaseBehavior.m_target.ComponentBody.Entity.FindComponent<ComponentHerdBehavior>() : null;
 			// NPCs never shoot a target that shares their herd name.
-			if (componentHerdBehavior != null && componentHerdBehavior2 != null && componentHerdBehavior.HerdName == componentHerdBehavior2.HerdName) {
+			if (componentHerdBehavior != null && targetHerdBehavior != null && componentHerdBehavior.HerdName == targetHerdBehavior.HerdName) {
 				return;
 			}
 			if (this.m_componentChaseBehavior.m_target.ComponentHealth.Health <= 0f) {
@@ -352,43 +342,43 @@ namespace Game
 				return;
 			}
 			this.m_distance = Vector3.Distance(this.m_componentBody.Position, this.m_componentChaseBehavior.m_target.ComponentBody.Position);
-			int num = Terrain.ExtractContents(cellValue);
-			if (num == 191) {
+			int heldContents = Terrain.ExtractContents(heldValue);
+			if (heldContents == 191) {
 				// A target closer than 3 gets a shorter random cooldown than one further away.
 				// Each of the three held ids has its own range.
 				this.m_ChargeTime = ((this.m_distance <= 3) ? this.m_random.Float(1f, 2f) : this.m_random.Float(3f, 4f));
 			}
-			if (num == 200) {
+			if (heldContents == 200) {
 				this.m_ChargeTime = ((this.m_distance <= 3) ? this.m_random.Float(2f, 3f) : this.m_random.Float(4f, 5f));
 			}
-			if (num == 212) {
+			if (heldContents == 212) {
 				this.m_ChargeTime = ((this.m_distance <= 3) ? this.m_random.Float(3f, 4f) : this.m_random.Float(5f, 7f));
 			}
-			// slot1 stays -1 when no ammunition is found. A player-camp NPC with no matching item
+			// ammoSlot stays -1 when no ammunition is found. A player-camp NPC with no matching item
 			// leaves value at 0, so the Aiming call below is skipped.
-			int slot1 = -1;
+			int ammoSlot = -1;
 			this.value = 0;
 			if (this.camp == "Player") {
 				int i = 0;
 				while (i < m_componentNPCInventory.SlotsCount) {
 					int slotValue = m_componentNPCInventory.GetSlotValue(i);
-					int i2 = Terrain.ExtractData(slotValue);
+					int data = Terrain.ExtractData(slotValue);
 					// For this held id, only entries of the ammunition id whose data lies outside
 					// 5..7 are accepted. The next branch accepts only data inside 5..7, so the two
 					// weapons never take each other's ammunition.
-					if (num == 191 && this.canUseBow && Terrain.ExtractContents(slotValue) == 192 && (i2 < 5 || i2 > 7)) {
+					if (heldContents == 191 && this.canUseBow && Terrain.ExtractContents(slotValue) == 192 && (data < 5 || data > 7)) {
 						this.value = slotValue;
-						slot1 = i;
+						ammoSlot = i;
 						this.prere = 1;
 						break;
-					} else if (num == 200 && this.canUseCrossbow && Terrain.ExtractContents(slotValue) == 192 && (i2 >= 5 && i2 <= 7)) {
+					} else if (heldContents == 200 && this.canUseCrossbow && Terrain.ExtractContents(slotValue) == 192 && (data >= 5 && data <= 7)) {
 						this.value = slotValue;
-						slot1 = i;
+						ammoSlot = i;
 						this.prere = 1;
 						break;
-					} else if (num == 212 && this.canUseMusket && Terrain.ExtractContents(slotValue) == 214) {
+					} else if (heldContents == 212 && this.canUseMusket && Terrain.ExtractContents(slotValue) == 214) {
 						this.value = slotValue;
-						slot1 = i;
+						ammoSlot = i;
 						this.prere = 1;
 						break;
 					}
@@ -396,63 +386,62 @@ namespace Game
 				}
 				// A throwable held item overrides any ammunition found above. The hand stack
 				// itself becomes the projectile, with a fixed cooldown of 2.
-				if (BlocksManager.Blocks[num].Behaviors.Contains("ThrowableBlockBehavior") && this.canUseThrowables) {
+				if (BlocksManager.Blocks[heldContents].Behaviors.Contains("ThrowableBlockBehavior") && this.canUseThrowables) {
 					this.m_ChargeTime = 2;
-					this.value = Inventory0.m_slots[0].Value;
-					slot1 = -2;
+					this.value = m_componentInventory.m_slots[0].Value;
+					ammoSlot = -2;
 					this.prere = 1;
 				}
 			} else {
 				// NPCs outside the player camp fire generated ammunition and never use up
-				// inventory, which is why slot1 is -1.
-				if (num == 191 && this.canUseBow) {
+				// inventory, which is why ammoSlot is -1.
+				if (heldContents == 191 && this.canUseBow) {
 					this.value = Terrain.MakeBlockValue(192, 0, 2);
 				}
-				if (num == 200 && this.canUseCrossbow) {
+				if (heldContents == 200 && this.canUseCrossbow) {
 					this.value = Terrain.MakeBlockValue(192, 0, 5);
 				}
-				if (num == 212 && this.canUseMusket) {
+				if (heldContents == 212 && this.canUseMusket) {
 					this.value = Terrain.MakeBlockValue(214, 0, 1);
 				}
-				slot1 = -1;
+				ammoSlot = -1;
 				this.prere = 1;
-				if (BlocksManager.Blocks[num].Behaviors.Contains("ThrowableBlockBehavior") && this.canUseThrowables) {
+				if (BlocksManager.Blocks[heldContents].Behaviors.Contains("ThrowableBlockBehavior") && this.canUseThrowables) {
 					this.m_ChargeTime = 2;
-					this.value = Inventory0.m_slots[0].Value;
-					slot1 = -2;
+					this.value = m_componentInventory.m_slots[0].Value;
+					ammoSlot = -2;
 				}
 			}
 			if (this.m_componentChaseBehavior.m_target != null) {
 				if (this.m_componentCreature.ComponentHealth.Health > 0f && this.m_componentChaseBehavior.m_target.ComponentHealth.Health > 0f) {
 					// The launch point is offset from the eye to the right, down and forward,
 					// roughly where the held item sits.
-					Vector3 likely3 = this.m_componentCreature.ComponentCreatureModel.EyePosition + this.m_componentCreature.ComponentBody.Matrix.Right * 0.3f - this.m_componentCreature.ComponentBody.Matrix.Up * 0.2f + this.m_componentCreature.ComponentBody.Matrix.Forward * 0.2f;
-					Vector3 v = Vector3.Normalize(this.m_componentChaseBehavior.m_target.ComponentBody.Position - likely3 + this.m_random.Vector3((this.m_distance < 10f) ? 0.4f : 1f));
-					bool flag5 = this.value > 0;
-					if (flag5) {
-                        Aiming(likely3, v, slot1);
+					Vector3 launchPosition = this.m_componentCreature.ComponentCreatureModel.EyePosition + this.m_componentCreature.ComponentBody.Matrix.Right * 0.3f - this.m_componentCreature.ComponentBody.Matrix.Up * 0.2f + this.m_componentCreature.ComponentBody.Matrix.Forward * 0.2f;
+					Vector3 direction = Vector3.Normalize(this.m_componentChaseBehavior.m_target.ComponentBody.Position - launchPosition + this.m_random.Vector3((this.m_distance < 10f) ? 0.4f : 1f));
+					if (this.value > 0) {
+                        Aiming(launchPosition, direction, ammoSlot);
                     }
 				}
 			}
 		}
 		
-		public void Aiming(Vector3 vector, Vector3 v2, int slot1) {
+		public void Aiming(Vector3 position, Vector3 direction, int ammoSlot) {
 			StateMachine stateMachine = new StateMachine();
 			ComponentInventory componentInventory = base.Entity.FindComponent<ComponentInventory>();
 			// The pose depends on the held item id in slot 0, not on the ammunition value. Any id
 			// other than the three tested gets the overhead throwing pose.
-			int num = Terrain.ExtractContents(componentInventory.m_slots[0].Value);
-			if (num == 191) {
+			int heldContents = Terrain.ExtractContents(componentInventory.m_slots[0].Value);
+			if (heldContents == 191) {
 				m_componentCreature.ComponentCreatureModel.AimHandAngleOrder = 1.2f;
 				m_componentCreature.ComponentCreatureModel.InHandItemOffsetOrder = new Vector3(0f, 0f, 0f);
 				m_componentCreature.ComponentCreatureModel.InHandItemRotationOrder = new Vector3(0f, -0.2f, 0f);
 			}
-			if (num == 200 || num == 212) {
+			if (heldContents == 200 || heldContents == 212) {
 				m_componentCreature.ComponentCreatureModel.AimHandAngleOrder = 1.4f;
 				m_componentCreature.ComponentCreatureModel.InHandItemOffsetOrder = new Vector3(-0.08f, -0.08f, 0.07f);
 				m_componentCreature.ComponentCreatureModel.InHandItemRotationOrder = new Vector3(-1.7f, 0f, 0f);
 			}
-			if (num != 191 && num != 200 && num != 212) {
+			if (heldContents != 191 && heldContents != 200 && heldContents != 212) {
 				m_componentCreature.ComponentCreatureModel.AimHandAngleOrder = 3.2f;
 				m_componentCreature.ComponentCreatureModel.InHandItemOffsetOrder = new Vector3(0f, -0.25f, 0f);
 				m_componentCreature.ComponentCreatureModel.InHandItemRotationOrder = new Vector3(3.14159f, 0f, 0f);
@@ -460,66 +449,66 @@ namespace Game
 			// Shots are rate limited by game time. m_ChargeTime must already be set for this shot,
 			// because it becomes the delay before the next one.
 			if (this.m_subsystemTime.GameTime >= this.m_nextUpdateTime) {
-				this.Fire(vector, v2, slot1);
+				this.Fire(position, direction, ammoSlot);
 				this.m_nextUpdateTime = this.m_subsystemTime.GameTime + m_ChargeTime;
 				stateMachine.Update();
 			}
 		}
 		
-		public void Fire(Vector3 vector, Vector3 v2, int slot1) {
-            float z = 0.15f;
+		public void Fire(Vector3 position, Vector3 direction, int ammoSlot) {
+            float spread = 0.15f;
             // Launch speed is 40 * sqrt(m_ChargeTime / 2), because Lerp(0, 40, t) equals 40t. It
             // is not clamped, so a charge time of 2 gives 40 and a charge time of 3 gives about
             // 49. Each shot is therefore faster the longer its cooldown.
-            float distance = MathUtils.Lerp(0f, 40f, MathUtils.Pow((float)this.m_ChargeTime / 2, 0.5f));
+            float speed = MathUtils.Lerp(0f, 40f, MathUtils.Pow((float)this.m_ChargeTime / 2, 0.5f));
             string text = string.Empty;
-            bool musket = this.value == Terrain.MakeBlockValue(214, 0, 1);
-            bool flag = false;
-            int num = Terrain.ExtractContents(base.Entity.FindComponent<ComponentInventory>().m_slots[0].Value);
-            if (num == 191) {
+            bool isMusketBall = this.value == Terrain.MakeBlockValue(214, 0, 1);
+            bool isMusket = false;
+            int heldContents = Terrain.ExtractContents(base.Entity.FindComponent<ComponentInventory>().m_slots[0].Value);
+            if (heldContents == 191) {
                 text = "Audio/Bow";
             }
-            if (num == 200) {
+            if (heldContents == 200) {
                 text = "Audio/CrossbowBoing";
             }
-            if (num == 212) {
+            if (heldContents == 212) {
                 text = "Audio/MusketFire";
-                flag = true;
+                isMusket = true;
             }
             int i = 0;
             // When the loaded value equals this particular item value, six projectiles of a
             // different value are fired in one volley. Any other value fires a single projectile
             // of the value itself.
-            while (i < (musket ? 6 : 1)) {
+            while (i < (isMusketBall ? 6 : 1)) {
                 // Each projectile gets its own random jitter of up to ±0.15 on Y and Z before
-                // scaling. It also gets an upward term of 8 * m_distance / distance. For example,
+                // scaling. It also gets an upward term of 8 * m_distance / speed. For example,
                 // a target 8 away at speed 40 adds 1.6 upward to make up for drop.
-                m_subsystemProjectiles.FireProjectile(musket ? Terrain.MakeBlockValue(214, 0, 2) : value, vector,
-                    (v2 + new Vector3(0f, m_random.Float(-1f * z, z), m_random.Float(-1f * z, z))) * distance +
-                    new Vector3(0f, 8f * m_distance / distance, 0f), Vector3.Zero, m_componentCreature);
+                m_subsystemProjectiles.FireProjectile(isMusketBall ? Terrain.MakeBlockValue(214, 0, 2) : value, position,
+                    (direction + new Vector3(0f, m_random.Float(-1f * spread, spread), m_random.Float(-1f * spread, spread))) * speed +
+                    new Vector3(0f, 8f * m_distance / speed, 0f), Vector3.Zero, m_componentCreature);
                 i++;
             }
             m_subsystemAudio.PlaySound(text, 1.5f, 0f, m_componentCreature.ComponentBody.Position, 4f, true);
-            if (flag) {
-                m_subsystemParticles.AddParticleSystem(new GunSmokeParticleSystem(this.m_subsystemTerrain, vector + 0.3f * this.m_componentBody.Matrix.Forward, this.m_componentBody.Matrix.Forward));
+            if (isMusket) {
+                m_subsystemParticles.AddParticleSystem(new GunSmokeParticleSystem(this.m_subsystemTerrain, position + 0.3f * this.m_componentBody.Matrix.Forward, this.m_componentBody.Matrix.Forward));
                 this.m_subsystemNoise.MakeNoise(this.m_componentCreature.ComponentBody.Position, 1f, 40f);
             }
             // Clearing prere and value makes the next RemoteAttack choose ammunition again before
             // anything else can be fired.
             this.prere = -1;
             this.value = 0;
-            // slot1 encodes where the ammunition came from. An index of 0 or more means an NPC
-            // inventory slot, which loses one item. -2 means the hand slot of Inventory0. -1 means
-            // nothing is consumed.
-            if (slot1 >= 0) {
-                this.m_componentNPCInventory.RemoveSlotItems(slot1, 1);
+            // ammoSlot encodes where the ammunition came from. An index of 0 or more means an NPC
+            // inventory slot, which loses one item. -2 means the hand slot of m_componentInventory. -1
+            // means nothing is consumed.
+            if (ammoSlot >= 0) {
+                this.m_componentNPCInventory.RemoveSlotItems(ammoSlot, 1);
             }
-            if (slot1 == -2) {
+            if (ammoSlot == -2) {
                 // When the hand stack reaches zero its value is also cleared, so later id checks
                 // on slot 0 no longer see the old item.
-                this.Inventory0.m_slots[0].Count--;
-                if (this.Inventory0.m_slots[0].Count <= 0) {
-                    this.Inventory0.m_slots[0].Value = 0;
+                this.m_componentInventory.m_slots[0].Count--;
+                if (this.m_componentInventory.m_slots[0].Count <= 0) {
+                    this.m_componentInventory.m_slots[0].Value = 0;
                 }
             }
         }
@@ -563,38 +552,38 @@ namespace Game
 			
             // In the player camp, ground with id 168 is only sought while the inventory holds one
             // of these three item values. Other camps always seek it.
-            bool flag5 = camp != "Player" ||
+            bool seekSoil = camp != "Player" ||
                   m_componentNPCInventory.SearchValueCount(Terrain.MakeBlockValue(173, 0, 4)) > 0 ||
                   m_componentNPCInventory.SearchValueCount(Terrain.MakeBlockValue(173, 0, 5)) > 0 ||
                   m_componentNPCInventory.SearchValueCount(Terrain.MakeBlockValue(173, 0, 6)) > 0;
             for (int x = -6; x <= 6; x++) {
                 for (int y = -6; y <= 6; y++) {
                     for (int z = -6; z <= 6; z++) {
-                        int num = Terrain.ToCell(this.m_componentBody.Position.X) + x;
-                        int num2 = (int) this.m_componentBody.Position.Y + y;
-                        int num3 = Terrain.ToCell(this.m_componentBody.Position.Z) + z;
-                        int cellValue = m_subsystemTerrain.Terrain.GetCellValue(num, num2, num3);
-                        int cellValue2 =
-                            this.m_subsystemTerrain.Terrain.GetCellValue(num, num2 + 1,
-                                num3); //So the NPC won't pick an item already on top (i.e. a straw bed)
-                        bool flag4 = Terrain.ExtractContents(cellValue2) != 0 || !flag5;
+                        int cellX = Terrain.ToCell(this.m_componentBody.Position.X) + x;
+                        int cellY = (int) this.m_componentBody.Position.Y + y;
+                        int cellZ = Terrain.ToCell(this.m_componentBody.Position.Z) + z;
+                        int cellValue = m_subsystemTerrain.Terrain.GetCellValue(cellX, cellY, cellZ);
+                        int aboveValue =
+                            this.m_subsystemTerrain.Terrain.GetCellValue(cellX, cellY + 1,
+                                cellZ); //So the NPC won't pick an item already on top (i.e. a straw bed)
+                        bool skipSoil = Terrain.ExtractContents(aboveValue) != 0 || !seekSoil;
                         // These full cell values match only when the first one is listed. They are
                         // skipped when they rest on a 168 block, so crops already on soil are not
                         // targeted again.
-                        bool flag7 = ((cellValue == 261294 || cellValue == 260270) && iDList.Contains(261294) &&
+                        bool ryeOnSoil = ((cellValue == 261294 || cellValue == 260270) && iDList.Contains(261294) &&
                                  (Terrain.ExtractContents(
-                                     this.m_subsystemTerrain.Terrain.GetCellValue(num, num2 - 1, num3)) == 168));
-                        bool flag6 = cellValue == 179404 && iDList.Contains(179404) &&
+                                     this.m_subsystemTerrain.Terrain.GetCellValue(cellX, cellY - 1, cellZ)) == 168));
+                        bool cottonOnSoil = cellValue == 179404 && iDList.Contains(179404) &&
                                      (Terrain.ExtractContents(
-                                         this.m_subsystemTerrain.Terrain.GetCellValue(num, num2 - 1, num3)) == 168);
+                                         this.m_subsystemTerrain.Terrain.GetCellValue(cellX, cellY - 1, cellZ)) == 168);
 						
                         for (int i2 = 0; i2 < iDList.Count; i2++) {
                             // Matching is on the full cell value, data included, except for the
                             // 168 rule, which matches on contents only. The last match in the
                             // 13x13x13 scan sets the destination.
-                            if ((cellValue == iDList[i2] && cellValue != 168 && !flag7 && !flag6) ||
-                                (iDList.Contains(168) && Terrain.ExtractContents(cellValue) == 168 && !flag4)) {
-                                pathfinding.SetDestination(new Vector3(num + 0.5f, num2, num3 + 0.5f),
+                            if ((cellValue == iDList[i2] && cellValue != 168 && !ryeOnSoil && !cottonOnSoil) ||
+                                (iDList.Contains(168) && Terrain.ExtractContents(cellValue) == 168 && !skipSoil)) {
+                                pathfinding.SetDestination(new Vector3(cellX + 0.5f, cellY, cellZ + 0.5f),
                                     m_componentBody.Entity.FindComponent<ComponentLocomotion>().WalkSpeed, 5f, 0,
                                     true, false, true, null);
                             }
@@ -614,95 +603,93 @@ namespace Game
 			}
 			// Cells from y0-1 to y0+2 in the current sweep column are tested. Each is compared
 			// against full cell values, so the data bits must match too.
-			for(int z = -1; z < 3; z++) {
-				int id = m_subsystemTerrain.Terrain.GetCellValue(x0, y0+z, z0);
-				int i = Terrain.ExtractContents(id);
-				int data = Terrain.ExtractData(id);
-				foreach(int board in iDList) {
-					if(id == board) {
+			for(int dy = -1; dy < 3; dy++) {
+				int cellValue = m_subsystemTerrain.Terrain.GetCellValue(x0, y0+dy, z0);
+				foreach(int listed in iDList) {
+					if(cellValue == listed) {
 						// Listed cells are destroyed with their drops, which the NPC can then
 						// collect.
-						m_subsystemTerrain.DestroyCell(1, x0, y0+z, z0, 0, false, false);
-						m_subsystemSoundMaterials.PlayImpactSound(id, new Vector3(x0, y0+z, z0), 2);
+						m_subsystemTerrain.DestroyCell(1, x0, y0+dy, z0, 0, false, false);
+						m_subsystemSoundMaterials.PlayImpactSound(cellValue, new Vector3(x0, y0+dy, z0), 2);
 					}
 				}
 			}
 		}
 		
-		public void Sow(int cellValue, int cellValue2, int id, int id2) {
-			int slot = -2;
-			int slot2 = -2;
-			int value2 = 0;
-			int value22 = 0;
+		public void Sow(int aboveValue, int cellValue, int aboveContents, int cellContents) {
+			int seedSlot = -2;
+			int ashSlot = -2;
+			int cropToSow = 0;
+			int ashFound = 0;
 			if(this.camp == "Player") {
 				int j = 0;
 				while(j < m_componentNPCInventory.SlotsCount) {
 					int seed = m_componentNPCInventory.GetSlotValue(j);
 					if(seed == Terrain.MakeBlockValue(173, 0, 5)) {
-						slot = j;
-						value2 = 174;
+						seedSlot = j;
+						cropToSow = 174;
 						break;
 					} else if (seed == Terrain.MakeBlockValue(173, 0, 4)) {
-						slot = j;
-						value2 = 174;
+						seedSlot = j;
+						cropToSow = 174;
 						break;
 					} else if(seed == Terrain.MakeBlockValue(173, 0, 6)) {
-						slot = j;
-						value2 = 204;
+						seedSlot = j;
+						cropToSow = 204;
 						break;
 					}
 					j++;
 				}
 				for(int k = 0; k < m_componentNPCInventory.SlotsCount; k++) {
-					int seed = m_componentNPCInventory.GetSlotValue(k);
-					if(seed == Terrain.MakeBlockValue(998, 0, 4)) {
-						slot2 = k;
-						value22 = -1;
+					int slotValue = m_componentNPCInventory.GetSlotValue(k);
+					if(slotValue == Terrain.MakeBlockValue(998, 0, 4)) {
+						ashSlot = k;
+						ashFound = -1;
 						break;
 					}
 				}
 			}
 			if(this.camp != "Player") {
-				value2 = (this.m_random.Int(1,2) == 1)? 174: 204;
-				slot = -1;
+				cropToSow = (this.m_random.Int(1,2) == 1)? 174: 204;
+				seedSlot = -1;
 			}
-			// Sowing needs an empty cell above a 168 block. slot > -2 means either a seed slot was
-			// found or the NPC is outside the player camp, where slot is -1 and no item is used
+			// Sowing needs an empty cell above a 168 block. seedSlot > -2 means either a seed slot was
+			// found or the NPC is outside the player camp, where seedSlot is -1 and no item is used
 			// up.
-			if(id == 0 && id2 == 168) {
-				if (slot > -2 && value2 > 0) {
-					m_subsystemTerrain.ChangeCell(x0, y0+1, z0, value2, true);
-					m_subsystemParticles.AddParticleSystem(BlocksManager.Blocks[168].CreateDebrisParticleSystem(m_subsystemTerrain, m_componentBody.Position, cellValue, 0.5f));
+			if(aboveContents == 0 && cellContents == 168) {
+				if (seedSlot > -2 && cropToSow > 0) {
+					m_subsystemTerrain.ChangeCell(x0, y0+1, z0, cropToSow, true);
+					m_subsystemParticles.AddParticleSystem(BlocksManager.Blocks[168].CreateDebrisParticleSystem(m_subsystemTerrain, m_componentBody.Position, aboveValue, 0.5f));
 					m_subsystemAudio.PlayRandomSound("Audio/Impacts/Dirt", 0.5f, 0f, m_componentBody.Position, 3, true);
-					if (slot > -1) {
-						m_componentNPCInventory.m_slots[slot].Count -= 1;
+					if (seedSlot > -1) {
+						m_componentNPCInventory.m_slots[seedSlot].Count -= 1;
 					}
 				}
 			}
-			if(id2 == 168) {
+			if(cellContents == 168) {
 				// Only 168 blocks with data 0 or 1 are fertilised. Fertilising needs a matching
 				// item in the player-camp inventory, and one item is used up each time.
-				if((Terrain.ExtractData(cellValue2) == 0) || (Terrain.ExtractData(cellValue2) == 1)) {
-					if(slot2 > -1 && value22 == -1) {
-						int j = Terrain.MakeBlockValue(168, 0, SoilBlock.SetNitrogen(Terrain.ExtractData(cellValue2), 1));
-						m_subsystemTerrain.ChangeCell(x0, y0, z0, j, true);
+				if((Terrain.ExtractData(cellValue) == 0) || (Terrain.ExtractData(cellValue) == 1)) {
+					if(ashSlot > -1 && ashFound == -1) {
+						int soilValue = Terrain.MakeBlockValue(168, 0, SoilBlock.SetNitrogen(Terrain.ExtractData(cellValue), 1));
+						m_subsystemTerrain.ChangeCell(x0, y0, z0, soilValue, true);
 						m_subsystemAudio.PlayRandomSound("Audio/Impacts/Dirt", 0.5f, 0f, m_componentBody.Position, 3, true);
 						m_subsystemParticles.AddParticleSystem(BlocksManager.Blocks[998].CreateDebrisParticleSystem(m_subsystemTerrain, m_componentBody.Position, 998, 0.5f));
-						m_componentNPCInventory.m_slots[slot2].Count -= 1;
+						m_componentNPCInventory.m_slots[ashSlot].Count -= 1;
 					}
 				}
 			}
 		}
 
-		public void Hoe(int id2) {
-			int id3 = Terrain.ExtractContents(Inventory0.m_slots[0].Value);
+		public void Hoe(int cellContents) {
+			int heldContents = Terrain.ExtractContents(m_componentInventory.m_slots[0].Value);
 			// Tilling needs an empty cell at body height and a held id from this list. It turns
 			// blocks of id 2 or 8 just below into 168.
-			if(id2 == 0 && (id3 == 169 || id3 == 171 || id3 == 172 || id3 == 219)) {
-				int value = m_subsystemTerrain.Terrain.GetCellValue(x0, y0-1, z0);
-				int id = Terrain.ExtractContents(value);
-				if(id == 2 || id == 8) {
-					m_subsystemParticles.AddParticleSystem(BlocksManager.Blocks[2].CreateDebrisParticleSystem(m_subsystemTerrain, m_componentBody.Position, value, 0.5f));
+			if(cellContents == 0 && (heldContents == 169 || heldContents == 171 || heldContents == 172 || heldContents == 219)) {
+				int belowValue = m_subsystemTerrain.Terrain.GetCellValue(x0, y0-1, z0);
+				int belowContents = Terrain.ExtractContents(belowValue);
+				if(belowContents == 2 || belowContents == 8) {
+					m_subsystemParticles.AddParticleSystem(BlocksManager.Blocks[2].CreateDebrisParticleSystem(m_subsystemTerrain, m_componentBody.Position, belowValue, 0.5f));
 					m_subsystemTerrain.ChangeCell(x0, y0-1, z0, 168, true);
 				}
 			}
