@@ -25,8 +25,8 @@ namespace Game
 			{
 				// Fuse flame sits behind and above the barrel; the dt term nudges it down only
 				// slightly per frame.
-				Vector3 vector = m_componentBody.Matrix.Forward * -0.7f + m_componentBody.Matrix.Up * (1.2f - 0.2f * dt) + m_componentBody.Matrix.Right * 0.2f;
-				m_onFireParticleSystem = new FireParticleSystem(m_componentBody.Position + vector, 0.1f, 16f);
+				Vector3 fuseOffset = m_componentBody.Matrix.Forward * -0.7f + m_componentBody.Matrix.Up * (1.2f - 0.2f * dt) + m_componentBody.Matrix.Right * 0.2f;
+				m_onFireParticleSystem = new FireParticleSystem(m_componentBody.Position + fuseOffset, 0.1f, 16f);
 				m_componentBody.m_subsystemParticles.AddParticleSystem(m_onFireParticleSystem);
 				lightFuse = false;
 				// Dividing by 666 freezes the vehicle while the fuse burns; Cancel multiplies by
@@ -43,7 +43,7 @@ namespace Game
 				componentMiner.ComponentPlayer.ComponentGui.DisplaySmallMessage("火炮无法使用", Color.White, bold: false, flipUnderline: false);
 				Cancel();
 			}
-			if (isAiming || !(vect != Vector3.Zero) || !cannonEnable)
+			if (isAiming || vect == Vector3.Zero || !cannonEnable)
 			{
 				return;
 			}
@@ -60,7 +60,7 @@ namespace Game
 				num2 = componentChest.m_slots[1].Count;
 			}
 			int num3 = Math.Min(num, num2);
-			StateMachine value2 = new StateMachine();
+			StateMachine stateMachine = new StateMachine();
 			// Shots are at least 4 seconds of game time apart; a trigger during the cooldown is
 			// discarded through Cancel rather than queued.
 			if (m_subsystemTime.GameTime >= m_nextUpdateTime)
@@ -70,7 +70,7 @@ namespace Game
 					FireCannon();
 				}
 				m_nextUpdateTime = m_subsystemTime.GameTime + 4.0;
-				value2.Update();
+				stateMachine.Update();
 			}
 			else
 			{
@@ -82,12 +82,12 @@ namespace Game
 		{
 			ComponentCreature componentCreature = m_componentMount.Rider.Entity.FindComponent<ComponentCreature>(throwOnError: true);
 			// Random spread of up to 10 on each axis, small against the 320 muzzle speed.
-			Vector3 vector = new Vector3(m_random.Float(-10f, 10f), m_random.Float(-10f, 10f), m_random.Float(-10f, 10f));
+			Vector3 spread = new Vector3(m_random.Float(-10f, 10f), m_random.Float(-10f, 10f), m_random.Float(-10f, 10f));
 			if (cannonType == 0)
 			{
-				Vector3 vector2 = m_componentBody.Matrix.Up * 1.2f + m_componentBody.Matrix.Forward * 1.5f + m_componentBody.Matrix.Right * 0.1f;
-				m_subsystemProjectiles.FireProjectile(105, m_componentBody.Position + new Vector3(0f, 1.51f, 0f), m_componentBody.Matrix.Forward * 320f + new Vector3(0f, vect.Y * 2f, 0f) + vector, Vector3.Zero, componentCreature);
-				m_componentBody.m_subsystemParticles.AddParticleSystem(new GunSmokeParticleSystem(m_subsystemTerrain, m_componentBody.Position + vector2, m_componentBody.Matrix.Forward));
+				Vector3 smokeOffset = m_componentBody.Matrix.Up * 1.2f + m_componentBody.Matrix.Forward * 1.5f + m_componentBody.Matrix.Right * 0.1f;
+				m_subsystemProjectiles.FireProjectile(105, m_componentBody.Position + new Vector3(0f, 1.51f, 0f), m_componentBody.Matrix.Forward * 320f + new Vector3(0f, vect.Y * 2f, 0f) + spread, Vector3.Zero, componentCreature);
+				m_componentBody.m_subsystemParticles.AddParticleSystem(new GunSmokeParticleSystem(m_subsystemTerrain, m_componentBody.Position + smokeOffset, m_componentBody.Matrix.Forward));
 				m_subsystemAudio.PlaySound("Audio/ExplosionMedium", 5f, 0f, m_componentBody.Position, 10f, autoDelay: true);
 				m_subsystemNoise.MakeNoise(m_componentBody.Position, 1f, 40f);
 				m_componentBody.ApplyImpulse(-1.5f * m_componentBody.Matrix.Forward);

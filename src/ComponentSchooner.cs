@@ -79,26 +79,26 @@ namespace Game
 			}
 			ComponentMiner componentMiner = m_componentMount.Rider.Entity.FindComponent<ComponentMiner>(throwOnError: true);
 			int shipShellCount = GetShipShellCount();
-			int cannonCount = GetCannonCount(1);
-			int cannonCount2 = GetCannonCount(2);
+			int leftCannonCount = GetCannonCount(1);
+			int rightCannonCount = GetCannonCount(2);
 			// A request made while cannons are disabled is reported and dropped.
 			if (!isAiming && vect != Vector3.Zero && !cannonEnable)
 			{
 				componentMiner.ComponentPlayer.ComponentGui.DisplaySmallMessage("火炮无法使用", Color.White, bold: false, flipUnderline: false);
 				vect = Vector3.Zero;
 			}
-			if (isAiming || !(vect != Vector3.Zero) || !cannonEnable)
+			if (isAiming || vect == Vector3.Zero || !cannonEnable)
 			{
 				return;
 			}
-			StateMachine value = new StateMachine();
+			StateMachine stateMachine = new StateMachine();
 			// Same 4 second cooldown as the single cannon; a request during cooldown is cleared,
 			// not delayed.
 			if (m_subsystemTime.GameTime >= m_nextUpdateTime)
 			{
-				FireShipCannon(componentMiner, shipShellCount, cannonCount, cannonCount2);
+				FireShipCannon(componentMiner, shipShellCount, leftCannonCount, rightCannonCount);
 				m_nextUpdateTime = m_subsystemTime.GameTime + 4.0;
-				value.Update();
+				stateMachine.Update();
 			}
 			else
 			{
@@ -109,31 +109,30 @@ namespace Game
 		public void FireShipCannon(ComponentMiner miner, int fireCount, int leftCount, int rightCount)
 		{
 			ComponentCreature componentCreature = m_componentMount.Rider.Entity.FindComponent<ComponentCreature>(throwOnError: true);
-			new Vector3(vect.X, MathUtils.Clamp(vect.Y, -0.2f, 0.5f), vect.Z);
-			Vector3 vector = new Vector3(m_random.Float(-10f, 10f), m_random.Float(-10f, 10f), m_random.Float(-10f, 10f));
+			Vector3 spread = new Vector3(m_random.Float(-10f, 10f), m_random.Float(-10f, 10f), m_random.Float(-10f, 10f));
 			if (cannonType == 1)
 			{
 				if (fireCount > 0 && leftCount > 0)
 				{
 					// Shots fired equal the smaller of ammo pairs and cannons on that side, e.g. 5
 					// powder+shell pairs and 3 cannons fire 3.
-					int num = Math.Min(fireCount, leftCount);
-					for (int i = 0; i < num; i++)
+					int shots = Math.Min(fireCount, leftCount);
+					for (int i = 0; i < shots; i++)
 					{
 						// Muzzle base offset to the left side; each further cannon moves 1.5
 						// forward along the hull.
-						Vector3 vector2 = m_componentBody.Matrix.Forward * -1.5f + m_componentBody.Matrix.Up * 2.5f + m_componentBody.Matrix.Right * -2.7f;
-						Vector3 vector3 = m_componentBody.Matrix.Forward * (float)i * 1.5f;
-						m_subsystemProjectiles.FireProjectile(105, m_componentBody.Position + vector2 + vector3, m_componentBody.Matrix.Right * -320f + vector, Vector3.Zero, componentCreature);
-						m_componentBody.m_subsystemParticles.AddParticleSystem(new GunSmokeParticleSystem(m_subsystemTerrain, m_componentBody.Position + vector2 + vector3, -m_componentBody.Matrix.Right));
+						Vector3 muzzleOffset = m_componentBody.Matrix.Forward * -1.5f + m_componentBody.Matrix.Up * 2.5f + m_componentBody.Matrix.Right * -2.7f;
+						Vector3 cannonOffset = m_componentBody.Matrix.Forward * i * 1.5f;
+						m_subsystemProjectiles.FireProjectile(105, m_componentBody.Position + muzzleOffset + cannonOffset, m_componentBody.Matrix.Right * -320f + spread, Vector3.Zero, componentCreature);
+						m_componentBody.m_subsystemParticles.AddParticleSystem(new GunSmokeParticleSystem(m_subsystemTerrain, m_componentBody.Position + muzzleOffset + cannonOffset, -m_componentBody.Matrix.Right));
 						m_subsystemAudio.PlaySound("Audio/ExplosionMedium", 5f, 0f, m_componentBody.Position, 10f, autoDelay: true);
 						m_subsystemNoise.MakeNoise(m_componentBody.Position, 1f, 40f);
 					}
-					if (num > 0)
+					if (shots > 0)
 					{
 						// Slot 1 is powder and slot 2 shells here, one of each per cannon fired.
-						componentChest.m_slots[1].Count -= num;
-						componentChest.m_slots[2].Count -= num;
+						componentChest.m_slots[1].Count -= shots;
+						componentChest.m_slots[2].Count -= shots;
 					}
 					miner.ComponentPlayer.ComponentGui.DisplaySmallMessage("火药:" + componentChest.m_slots[1].Count + ";炮弹:" + componentChest.m_slots[2].Count, Color.White, bold: false, flipUnderline: false);
 				}
@@ -152,20 +151,20 @@ namespace Game
 			}
 			if (fireCount > 0 && rightCount > 0)
 			{
-				int num2 = Math.Min(fireCount, rightCount);
-				for (int j = 0; j < num2; j++)
+				int shots = Math.Min(fireCount, rightCount);
+				for (int j = 0; j < shots; j++)
 				{
-					Vector3 vector4 = m_componentBody.Matrix.Forward * -1.5f + m_componentBody.Matrix.Up * 2.5f + m_componentBody.Matrix.Right * 2.7f;
-					Vector3 vector5 = m_componentBody.Matrix.Forward * (float)j * 1.5f;
-					m_subsystemProjectiles.FireProjectile(105, m_componentBody.Position + vector4 + vector5, m_componentBody.Matrix.Right * 320f + vector, Vector3.Zero, componentCreature);
-					m_componentBody.m_subsystemParticles.AddParticleSystem(new GunSmokeParticleSystem(m_subsystemTerrain, m_componentBody.Position + vector4 + vector5, m_componentBody.Matrix.Right));
+					Vector3 muzzleOffset = m_componentBody.Matrix.Forward * -1.5f + m_componentBody.Matrix.Up * 2.5f + m_componentBody.Matrix.Right * 2.7f;
+					Vector3 cannonOffset = m_componentBody.Matrix.Forward * j * 1.5f;
+					m_subsystemProjectiles.FireProjectile(105, m_componentBody.Position + muzzleOffset + cannonOffset, m_componentBody.Matrix.Right * 320f + spread, Vector3.Zero, componentCreature);
+					m_componentBody.m_subsystemParticles.AddParticleSystem(new GunSmokeParticleSystem(m_subsystemTerrain, m_componentBody.Position + muzzleOffset + cannonOffset, m_componentBody.Matrix.Right));
 					m_subsystemAudio.PlaySound("Audio/ExplosionMedium", 5f, 0f, m_componentBody.Position, 10f, autoDelay: true);
 					m_subsystemNoise.MakeNoise(m_componentBody.Position, 1f, 40f);
 				}
-				if (num2 > 0)
+				if (shots > 0)
 				{
-					componentChest.m_slots[1].Count -= num2;
-					componentChest.m_slots[2].Count -= num2;
+					componentChest.m_slots[1].Count -= shots;
+					componentChest.m_slots[2].Count -= shots;
 				}
 				miner.ComponentPlayer.ComponentGui.DisplaySmallMessage("火药:" + componentChest.m_slots[1].Count + ";炮弹:" + componentChest.m_slots[2].Count, Color.White, bold: false, flipUnderline: false);
 			}

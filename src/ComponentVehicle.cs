@@ -75,42 +75,41 @@ namespace Game
 				if (LookControl)
 				{
 					componentLocomotion.LookOrder = new Vector2(playerInput.Look.X, 0f);
-					componentLocomotion.LookOrder += playerInput.Look * ((SettingsManager.FlipVerticalAxis ? new Vector2(0f, -1f) : new Vector2(0f, 1f)));
+					componentLocomotion.LookOrder += playerInput.Look * (SettingsManager.FlipVerticalAxis ? new Vector2(0f, -1f) : new Vector2(0f, 1f));
 				}
 			}
 			if (m_jumping)
 			{
 				m_jumping = false;
 			}
-			m_turnSpeed += 2.5f * m_subsystemTime.GameTimeDelta * (1f * TurnOrder - m_turnSpeed);
+			m_turnSpeed += 2.5f * m_subsystemTime.GameTimeDelta * (TurnOrder - m_turnSpeed);
 			Quaternion rotation = m_componentBody.Rotation;
-			float num = MathUtils.Atan2(2f * rotation.Y * rotation.W - 2f * rotation.X * rotation.Z, 1f - 2f * rotation.Y * rotation.Y - 2f * rotation.Z * rotation.Z);
+			float yaw = MathUtils.Atan2(2f * rotation.Y * rotation.W - 2f * rotation.X * rotation.Z, 1f - 2f * rotation.Y * rotation.Y - 2f * rotation.Z * rotation.Z);
 			Vector3 velocity = m_componentBody.Velocity;
 			// Only grounded vehicles turn or accelerate with full speed; airborne ones get a weak
 			// push scaled by 1 instead of Speed.
 			if (m_componentBody.StandingOnValue.HasValue)
 			{
-				num -= TurnSpeed * m_turnSpeed * dt;
+				yaw -= TurnSpeed * m_turnSpeed * dt;
 				if (MoveOrder != 0f && m_componentBody.StandingOnValue.HasValue)
 				{
 					velocity += dt * 10f * Speed * MoveOrder * m_componentBody.Matrix.Forward;
 				}
 				if (JumpEnable && JumpOrder > 0f && (m_componentBody.StandingOnValue.HasValue || m_componentBody.ImmersionFactor > 0.5f) && !m_componentBody.IsSneaking)
 				{
-					float num2 = Speed;
 					// Jump raises vertical speed by Speed times the order but caps it at Speed.
-					velocity.Y = MathUtils.Min(velocity.Y + MathUtils.Saturate(JumpOrder) * num2, num2);
+					velocity.Y = MathUtils.Min(velocity.Y + MathUtils.Saturate(JumpOrder) * Speed, Speed);
 					m_jumping = true;
 				}
 			}
 			else
 			{
-				velocity += dt * 1f * MoveOrder * m_componentBody.Matrix.Forward;
+				velocity += dt * MoveOrder * m_componentBody.Matrix.Forward;
 				// Each airborne frame adds 0.0001 to density and never removes it.
 				m_componentBody.Density += 0.0001f;
 			}
 			m_componentBody.Velocity = velocity;
-			m_componentBody.Rotation = Quaternion.CreateFromAxisAngle(Vector3.UnitY, num);
+			m_componentBody.Rotation = Quaternion.CreateFromAxisAngle(Vector3.UnitY, yaw);
 			MoveOrder = 0f;
 			TurnOrder = 0f;
 			// Kept so other components can see the last frame's jump after the order is cleared.

@@ -21,7 +21,7 @@ namespace Game
 
 		private SubsystemTerrain m_subsystemTerrain;
 
-		private SubsystemStrawBlockBehavior sub;
+		private SubsystemStrawBlockBehavior m_subsystemStrawBlockBehavior;
 
 		public ComponentPlayer ComponentPlayer;
 
@@ -39,7 +39,7 @@ namespace Game
 			}
 		}
 
-		public double m_time2;
+		public double m_lastAimTime;
 
 		public int open;
 
@@ -81,24 +81,24 @@ namespace Game
 				ComponentCannon componentCannon = Mount.Entity.FindComponent<ComponentCannon>();
 				if (playerInput.Aim.HasValue && (componentSchooner != null || componentCannon != null))
 				{
-					Ray3 value = playerInput.Aim.Value;
+					Ray3 aim = playerInput.Aim.Value;
 					// Unit direction from the camera through the aim point.
-					Engine.Vector3 vector = Engine.Vector3.Normalize(this.ComponentPlayer.GameWidget.ActiveCamera.ScreenToWorld(value.Direction, Matrix.Identity) - viewPosition);
-					this.ComponentPlayer.ComponentAimingSights.ShowAimingSights(value.Position, value.Direction);
+					Engine.Vector3 direction = Engine.Vector3.Normalize(this.ComponentPlayer.GameWidget.ActiveCamera.ScreenToWorld(aim.Direction, Matrix.Identity) - viewPosition);
+					this.ComponentPlayer.ComponentAimingSights.ShowAimingSights(aim.Position, aim.Direction);
 					Engine.Vector3 left = -Mount.ComponentBody.Matrix.Right;
 					Engine.Vector3 right = Mount.ComponentBody.Matrix.Right;
 					if (componentSchooner != null)
 					{
 						componentSchooner.isAiming = true;
-						componentSchooner.vect = vector;
+						componentSchooner.vect = direction;
 						// A dot product of at least 0.5 means within 60 degrees of that side. If
 						// neither side qualifies, cannonType keeps its last value. The right side
 						// is tested last, so it wins a tie.
-						if (Engine.Vector3.Dot(left, vector) >= 0.5f)
+						if (Engine.Vector3.Dot(left, direction) >= 0.5f)
 						{
 							componentSchooner.cannonType = 1;
 						}
-						if (Engine.Vector3.Dot(right, vector) >= 0.5f)
+						if (Engine.Vector3.Dot(right, direction) >= 0.5f)
 						{
 							componentSchooner.cannonType = 2;
 						}
@@ -106,11 +106,11 @@ namespace Game
 					if (componentCannon != null)
 					{
 						componentCannon.isAiming = true;
-						componentCannon.vect = vector;
+						componentCannon.vect = direction;
 						componentCannon.cannonType = 0;
 					}
 					// Returning here skips the inventory-button handling while aiming.
-					m_time2 = m_subsystemTime.GameTime;
+					m_lastAimTime = m_subsystemTime.GameTime;
 					return;
 				}
 				else if (!playerInput.Aim.HasValue)
@@ -166,7 +166,7 @@ namespace Game
 				{
 					if (componentIntelligent.camp == "Player")
 					{
-						return new NPCInventoryWidget(player, componentMiner, displayName, sub);
+						return new NPCInventoryWidget(player, componentMiner, displayName, m_subsystemStrawBlockBehavior);
 					}
 					if (componentIntelligent.camp == "Native")
 					{
@@ -198,7 +198,7 @@ namespace Game
 			m_subsystemAudio = base.Project.FindSubsystem<SubsystemAudio>(true);
 			m_subsystemGameInfo = base.Project.FindSubsystem<SubsystemGameInfo>(true);
 			m_subsystemTerrain = base.Project.FindSubsystem<SubsystemTerrain>(true);
-			sub = base.Project.FindSubsystem<SubsystemStrawBlockBehavior>(true);
+			m_subsystemStrawBlockBehavior = base.Project.FindSubsystem<SubsystemStrawBlockBehavior>(true);
 			this.ComponentInput = base.Entity.FindComponent<ComponentInput>(true);
 			this.ComponentMiner = base.Entity.FindComponent<ComponentMiner>(true);
 		}
