@@ -17,7 +17,7 @@ namespace Game
 
    	private ComponentMiner m_componentMiner;
 
-   	private SubsystemPickables sub;
+   	private SubsystemPickables m_subsystemPickables;
 
    	private LabelWidget resultName;
 
@@ -35,10 +35,10 @@ namespace Game
 
    	private bool craftingEnable;
 
-   	public CarpenterTableWidget(ComponentMiner componentMiner, SubsystemPickables ms)
+   	public CarpenterTableWidget(ComponentMiner componentMiner, SubsystemPickables subsystemPickables)
    	{
    		m_componentMiner = componentMiner;
-   		sub = ms;
+   		m_subsystemPickables = subsystemPickables;
    		XElement node = ContentManager.Get<XElement>("Widgets/CarpenterTableWidget");
    		LoadContents(this, node);
    		resultName = Children.Find<LabelWidget>("ResultName");
@@ -51,9 +51,6 @@ namespace Game
    		listWidget.ItemWidgetFactory = delegate(object item)
    		{
    			int value = (int)item;
-   			Terrain.ExtractContents(value);
-   			Terrain.ExtractLight(value);
-   			Terrain.ExtractData(value);
    			XElement node2 = ContentManager.Get<XElement>("Widgets/RecipaediaItem");
    			ContainerWidget containerWidget = (ContainerWidget)LoadWidget(this, node2, null);
    			string text = BlocksManager.Blocks[Terrain.ExtractContents(value)].GetDisplayName(null, value);
@@ -62,9 +59,9 @@ namespace Game
    			blockIconWidget.Size = new Vector2(60f, 60f);
    			// The false argument is passed for display; the OK handler passes true instead, and
    			// only that call is followed by a success message.
-   			bool flag = CarpenterRecipesManager.IsCraftingEnable(sub, value, componentMiner, false);
-   			containerWidget.Children.Find<LabelWidget>("RecipaediaItem.Text").Text = ((flag ? text : "材料不足"));
-   			containerWidget.Children.Find<LabelWidget>("RecipaediaItem.Text").Color = (flag ? Color.White : new Color(75, 75, 75));
+   			bool canCraft = CarpenterRecipesManager.IsCraftingEnable(m_subsystemPickables, value, componentMiner, false);
+   			containerWidget.Children.Find<LabelWidget>("RecipaediaItem.Text").Text = (canCraft ? text : "材料不足");
+   			containerWidget.Children.Find<LabelWidget>("RecipaediaItem.Text").Color = (canCraft ? Color.White : new Color(75, 75, 75));
    			return containerWidget;
    		};
    		// Runs before the ingredient slots exist, so the list is filled once at construction and
@@ -102,7 +99,7 @@ namespace Game
    			// including the recipe lookup and the ingredient grid fill.
    			itemValue = 0;
    		}
-   		craftingEnable = CarpenterRecipesManager.IsCraftingEnable(sub, itemValue, m_componentMiner, false);
+   		craftingEnable = CarpenterRecipesManager.IsCraftingEnable(m_subsystemPickables, itemValue, m_componentMiner, false);
    		string text = BlocksManager.Blocks[Terrain.ExtractContents(itemValue)].GetDisplayName(null, itemValue);
    		resultName.Text = ((itemValue > 0) ? text : string.Empty);
    		CarpenterRecipe recipe = CarpenterRecipesManager.GetRecipe(itemValue);
@@ -135,19 +132,19 @@ namespace Game
    		{
    			// Only this call, with true, is the one whose success is reported as the item being
    			// put into the backpack.
-   			if (CarpenterRecipesManager.IsCraftingEnable(sub, itemValue, m_componentMiner, true))
+   			if (CarpenterRecipesManager.IsCraftingEnable(m_subsystemPickables, itemValue, m_componentMiner, true))
    			{
-   				string text2 = string.Empty;
-   				string text3 = string.Empty;
+   				string remainsName = string.Empty;
+   				string remainsText = string.Empty;
    				if (recipe.RemainsValue > 0 && recipe.RemainsCount > 0)
    				{
-   					text2 = BlocksManager.Blocks[Terrain.ExtractContents(recipe.RemainsValue)].GetDisplayName(null, recipe.RemainsValue);
+   					remainsName = BlocksManager.Blocks[Terrain.ExtractContents(recipe.RemainsValue)].GetDisplayName(null, recipe.RemainsValue);
    					// The leftover part of the message is added only when the recipe has both a
    					// leftover item and a positive leftover count.
-   					text3 = "和" + recipe.RemainsCount + "个";
+   					remainsText = "和" + recipe.RemainsCount + "个";
    				}
-   				string text4 = (recipe.ResultValue > 0) ? (recipe.ResultCount + "个" + text + text3 + text2 + "已经收进背包") : string.Empty;
-   				m_componentMiner.ComponentPlayer.ComponentGui.DisplaySmallMessage(text4, Color.White, false, false);
+   				string message = (recipe.ResultValue > 0) ? (recipe.ResultCount + "个" + text + remainsText + remainsName + "已经收进背包") : string.Empty;
+   				m_componentMiner.ComponentPlayer.ComponentGui.DisplaySmallMessage(message, Color.White, false, false);
    			}
    			else
    			{

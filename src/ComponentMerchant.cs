@@ -90,11 +90,8 @@ namespace Game
 				// Multiplies each bone's current transform by a scale of 3 on every frame.
 				for (int i = 0; i < componentModel.m_model.Bones.Count; i++)
 				{
-					ComponentModel componentModel2 = componentModel;
-					int index = i;
 					Matrix? boneTransform = componentModel.GetBoneTransform(i);
-					Matrix value = Matrix.CreateScale(3f);
-					componentModel2.SetBoneTransform(index, (!boneTransform.HasValue) ? null : new Matrix?(boneTransform.GetValueOrDefault() * value));
+					componentModel.SetBoneTransform(i, boneTransform.HasValue ? boneTransform.Value * Matrix.CreateScale(3f) : null);
 				}
 			}
 		}

@@ -29,12 +29,12 @@ namespace Game
 		/// Shows the player's inventory from slot 10 onward, one slot per grid cell, filled row by
 		/// row.
 		/// </summary>
-		public EmployWidget(ComponentPlayer player, ComponentIntelligent intelligent, string nn, bool Creative)
+		public EmployWidget(ComponentPlayer player, ComponentIntelligent intelligent, string displayName, bool creative)
 		{
 			ComponentPlayer = player;
 			ComponentIntelligent = intelligent;
 			inventory = player.ComponentMiner.Entity.FindComponent<ComponentInventoryBase>();
-			isCreative = Creative;
+			isCreative = creative;
 			XElement node = ContentManager.Get<XElement>("Widgets/EmployWidget");
 			LoadContents(this, node);
 			m_inventoryGrid = base.Children.Find<GridPanelWidget>("InventoryGrid");
@@ -43,7 +43,7 @@ namespace Game
 			name = base.Children.Find<LabelWidget>("ChestLabel");
 			text1 = base.Children.Find<LabelWidget>("Text1");
 			text2 = base.Children.Find<LabelWidget>("Text2");
-			name.Text = "雇佣-" + nn;
+			name.Text = "雇佣-" + displayName;
 			int num = 10;
 			for (int i = 0; i < m_inventoryGrid.RowsCount; i++)
 			{

@@ -97,16 +97,16 @@ namespace Game
 
 		public void UpdateList()
 		{
-			string text = "全部";
+			string category = "全部";
 			if (index != -1)
 			{
-				text = BlocksManager.Categories[index];
+				category = BlocksManager.Categories[index];
 			}
 			listWidget.ScrollPosition = 0f;
 			listWidget.ClearItems();
 			foreach (Block block in BlocksManager.Blocks)
 			{
-				if (index != -1 && !(block.GetCategory(block.BlockIndex) == text))
+				if (index != -1 && block.GetCategory(block.BlockIndex) != category)
 				{
 					continue;
 				}
@@ -118,7 +118,7 @@ namespace Game
 					}
 				}
 			}
-			NameType.Text = text;
+			NameType.Text = category;
 		}
 
 		/// <summary>

@@ -17,7 +17,6 @@ namespace Game
 		private ComponentMiner m_componentMiner;
 		private ComponentMerchant Merchant;
         private ComponentPlayer m_player;
-        private ComponentMiner miner;
         private GridPanelWidget m_inventoryGrid;
         private InventorySlotWidget interactSlot;
         private InventorySlotWidget resultSlot;
@@ -31,7 +30,6 @@ namespace Game
 		public MerchantWidget(ComponentPlayer player, ComponentMiner componentMiner)
 		{
             m_player = player;
-            miner = componentMiner;
 			Merchant = componentMiner.Entity.FindComponent<ComponentMerchant>();
 			ComponentInventoryBase componentInventory = player.ComponentMiner.Entity.FindComponent<ComponentInventoryBase>();
 			inventory2 = componentMiner.Entity.FindComponent<ComponentNPCInventory>();
@@ -78,20 +76,20 @@ namespace Game
                 || (inventory2.m_slots[1].Count != 0 && inventory2.m_slots[1].Value != Merchant.purchaseValue));
 			text4.Text = "x" + Merchant.purchaseCount.ToString();
 			text3.Text = (Merchant.times > 0) ? ("今日剩余贸易次数:" + Merchant.times) : "今日贸易机会已用完，请明天再来";
-			string item = BlocksManager.Blocks[Terrain.ExtractContents(inventory2.m_slots[0].Value)].GetDisplayName(null, inventory2.m_slots[0].Value);
+			string itemName = BlocksManager.Blocks[Terrain.ExtractContents(inventory2.m_slots[0].Value)].GetDisplayName(null, inventory2.m_slots[0].Value);
 			// Category 3 is the price paid for one unit of what sits in slot 0. Category 2 below
 			// is the merchant's unit selling price.
-			int item2 = PriceListManager.GetPrice(inventory2.m_slots[0].Value, 3);
+			int sellPrice = PriceListManager.GetPrice(inventory2.m_slots[0].Value, 3);
             
             // This stays -1 while nothing is chosen, so any cost shown or checked then is
             // meaningless.
-            int item3 = -1;
+            int purchasePrice = -1;
 			if (Merchant.purchaseValue > 0)
 			{
-			    	item3 = PriceListManager.GetPrice(Merchant.purchaseValue, 2);
+			    	purchasePrice = PriceListManager.GetPrice(Merchant.purchaseValue, 2);
             }
-            // The choice is cleared whenever slot 0 stops holding value 996. item3 was already
-            // read this frame, so the cleared choice takes effect on the next Update.
+            // The choice is cleared whenever slot 0 stops holding value 996. purchasePrice was
+            // already read this frame, so the cleared choice takes effect on the next Update.
             if (inventory2.m_slots[0].Value != 996 || inventory2.m_slots[0].Count <= 0)
 			{
 				Merchant.purchaseValue = 0;
@@ -109,13 +107,13 @@ namespace Game
                     text1.Text = "已选择的物品:" + BlocksManager.Blocks[Terrain.ExtractContents(Merchant.purchaseValue)].GetDisplayName(null, Merchant.purchaseValue);
                     // The total is count times unit price, compared with the stack size in slot 0.
                     // For example, 4 items at 5 each need 20 in slot 0.
-                    if (Merchant.purchaseCount * item3 <= inventory2.m_slots[0].Count)
+                    if (Merchant.purchaseCount * purchasePrice <= inventory2.m_slots[0].Count)
                     {
-                        text2.Text = "共需" + Merchant.purchaseCount * item3 + "银两";
+                        text2.Text = "共需" + Merchant.purchaseCount * purchasePrice + "银两";
                     }
                     else
                     {
-                        text2.Text = "钱不够;单价" + item3 + ";总价:" + Merchant.purchaseCount * item3;
+                        text2.Text = "钱不够;单价" + purchasePrice + ";总价:" + Merchant.purchaseCount * purchasePrice;
                     }
                 }
             }
@@ -123,20 +121,20 @@ namespace Game
 			{
                 if (!sell.IsChecked)
                 {
-                    text1.Text = "卖出物品:" + item;
-                    text2.Text = ((item2 > 0) ? ("合计:" + item2 * inventory2.m_slots[0].Count + "银两") : "这个物品无法卖给商人");
+                    text1.Text = "卖出物品:" + itemName;
+                    text2.Text = ((sellPrice > 0) ? ("合计:" + sellPrice * inventory2.m_slots[0].Count + "银两") : "这个物品无法卖给商人");
                 }
                 if (sell.IsChecked)
                 {
                     text1.Text = "放入货币以进行购买";
                     text2.Text = "放入物品以卖出";
                     // This zeroes the amount passed to PlayerSell when selling is disabled.
-                    item2 = 0;
+                    sellPrice = 0;
                 }
 			}
             if (sell.IsClicked)
 			{
-				Merchant.PlayerSell(item2);
+				Merchant.PlayerSell(sellPrice);
 			}
 			if (buy.IsClicked)
 			{
@@ -144,13 +142,13 @@ namespace Game
 				// list opens, but only when the result slot is empty.
 				if (Merchant.purchaseValue > 0 && inventory2.m_slots[0].Value == 996)
 				{
-                    if (Merchant.purchaseCount * item3 > inventory2.m_slots[0].Count)
+                    if (Merchant.purchaseCount * purchasePrice > inventory2.m_slots[0].Count)
                     {
                         m_player.ComponentGui.DisplaySmallMessage("钱不够，无法购买", new Color(255, 255, 0), false, false);
                     }
                     else
                     {
-                        Merchant.PlayerPurchase(item3);
+                        Merchant.PlayerPurchase(purchasePrice);
                     }
 				}
 				else if (inventory2.m_slots[1].Count == 0)
@@ -159,13 +157,13 @@ namespace Game
 					// merchant's miner.
 					m_player.ComponentGui.ModalPanelWidget = new ItemListDialog(delegate (object c)
 						{
-						}, m_player, this.miner);
+						}, m_player, m_componentMiner);
 				}
 			}
 			if (count.IsClicked)
 			{
 				// This opens a dialog for editing the quantity to buy.
-				m_player.ComponentGui.ModalPanelWidget = new CountEditDialog(m_player, this.miner);
+				m_player.ComponentGui.ModalPanelWidget = new CountEditDialog(m_player, m_componentMiner);
 			}
 		}
 	}

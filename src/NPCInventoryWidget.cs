@@ -18,7 +18,7 @@ namespace Game
 
 		private ComponentPlayer m_componentPlayer;
 
-		private SubsystemStrawBlockBehavior sub;
+		private SubsystemStrawBlockBehavior m_subsystemStrawBlockBehavior;
 
 		private GridPanelWidget m_inventoryGrid;
 
@@ -37,9 +37,9 @@ namespace Game
 		/// </summary>
 		public int SlotIndex => m_componentNPCInventory.SlotsCount - 1;
 
-		public NPCInventoryWidget(ComponentPlayer componentPlayer, ComponentMiner componentMiner, string name, SubsystemStrawBlockBehavior msub)
+		public NPCInventoryWidget(ComponentPlayer componentPlayer, ComponentMiner componentMiner, string name, SubsystemStrawBlockBehavior subsystemStrawBlockBehavior)
 		{
-            sub = msub;
+            m_subsystemStrawBlockBehavior = subsystemStrawBlockBehavior;
 			IInventory inventory = componentPlayer.ComponentMiner.Inventory;
 			m_componentNPCInventory = componentMiner.Entity.FindComponent<ComponentNPCInventory>();
 			m_componentPlayer = componentPlayer;
@@ -83,7 +83,7 @@ namespace Game
 		{
             // Both components are looked up again every frame. If either is missing, the code
             // after the try block is skipped silently by the catch.
-            ComponentInventory NSC = m_componentMiner.Entity.FindComponent<ComponentInventory>();
+            ComponentInventory componentInventory = m_componentMiner.Entity.FindComponent<ComponentInventory>();
             ComponentIntelligent CI = m_componentMiner.Entity.FindComponent<ComponentIntelligent>();
             // The button text changes only for hunters. For other villagers it keeps its layout
             // text.
@@ -111,12 +111,12 @@ namespace Game
                 // Equip moves the whole stack from the hand-off slot into the held slot, and only
                 // when the held slot is empty. Value and count move together, then the source is
                 // cleared.
-                if (equip.IsClicked && NSC.m_slots[0].Value == 0)
+                if (equip.IsClicked && componentInventory.m_slots[0].Value == 0)
                 {
                     if (m_componentNPCInventory.m_slots[SlotIndex].Value != 0)
                     {
-                        NSC.m_slots[0].Value = m_componentNPCInventory.m_slots[SlotIndex].Value;
-                        NSC.m_slots[0].Count = m_componentNPCInventory.m_slots[SlotIndex].Count;
+                        componentInventory.m_slots[0].Value = m_componentNPCInventory.m_slots[SlotIndex].Value;
+                        componentInventory.m_slots[0].Count = m_componentNPCInventory.m_slots[SlotIndex].Count;
 
                         m_componentNPCInventory.m_slots[SlotIndex].Value = 0;
                         m_componentNPCInventory.m_slots[SlotIndex].Count = 0;
@@ -126,13 +126,13 @@ namespace Game
                 // ever merged or overwritten.
                 if (unload.IsClicked && m_componentNPCInventory.m_slots[SlotIndex].Count == 0)
                 {
-                    if (NSC.m_slots[0].Value != 0)
+                    if (componentInventory.m_slots[0].Value != 0)
                     {
-                        m_componentNPCInventory.m_slots[SlotIndex].Value = NSC.m_slots[0].Value;
-                        m_componentNPCInventory.m_slots[SlotIndex].Count = NSC.m_slots[0].Count;
+                        m_componentNPCInventory.m_slots[SlotIndex].Value = componentInventory.m_slots[0].Value;
+                        m_componentNPCInventory.m_slots[SlotIndex].Count = componentInventory.m_slots[0].Count;
 
-                        NSC.m_slots[0].Value = 0;
-                        NSC.m_slots[0].Count = 0;
+                        componentInventory.m_slots[0].Value = 0;
+                        componentInventory.m_slots[0].Count = 0;
                     }
                 }
                 if (edit.IsClicked)
@@ -157,7 +157,7 @@ namespace Game
                 }
                 // handing is rebuilt from the held slot every frame, so setting it anywhere else
                 // will not persist.
-                if (NSC.m_slots[0].Value != 0)
+                if (componentInventory.m_slots[0].Value != 0)
                 {
                     m_componentNPCInventory.handing = true;
                 }
@@ -165,17 +165,17 @@ namespace Game
                 {
                     m_componentNPCInventory.handing = false;
                 }
-                LabelWidget Text = Children.Find<LabelWidget>("Item");
+                LabelWidget itemLabel = Children.Find<LabelWidget>("Item");
 				// The name is computed even for value 0. It is used only when the slot is
 				// non-empty.
-				string item = BlocksManager.Blocks[Terrain.ExtractContents(NSC.m_slots[0].Value)].GetDisplayName(null, NSC.m_slots[0].Value);
-				if (NSC.m_slots[0].Value != 0)
+				string itemName = BlocksManager.Blocks[Terrain.ExtractContents(componentInventory.m_slots[0].Value)].GetDisplayName(null, componentInventory.m_slots[0].Value);
+				if (componentInventory.m_slots[0].Value != 0)
 				{
-					Text.Text = item + "x" + NSC.m_slots[0].Count;
+					itemLabel.Text = itemName + "x" + componentInventory.m_slots[0].Count;
 				}
-				if (NSC.m_slots[0].Value == 0)
+				if (componentInventory.m_slots[0].Value == 0)
 				{
-					Text.Text = " ";
+					itemLabel.Text = " ";
 				}
 				
             }
