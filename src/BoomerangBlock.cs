@@ -19,7 +19,7 @@ namespace Game
         public override void DrawBlock(PrimitivesRenderer3D primitivesRenderer, int value, Color color, float size, ref Matrix matrix, DrawBlockEnvironmentData environmentData)
         {
             // The texture is looked up on every draw rather than cached in Initialize.
-            BlocksManager.DrawFlatBlock(primitivesRenderer, value, size * 1f, ref matrix, ContentManager.Get<Texture2D>("Textures/NewBlocks/Boomerang"), Color.White, true, environmentData);
+            BlocksManager.DrawFlatBlock(primitivesRenderer, value, size, ref matrix, ContentManager.Get<Texture2D>("Textures/NewBlocks/Boomerang"), Color.White, true, environmentData);
         }
     }
 }

@@ -180,7 +180,7 @@ namespace Game
 			return carpenterRecipe;
 		}
 
-		public static bool IsCraftingEnable(SubsystemPickables sub, int value, ComponentMiner miner, bool execute)
+		public static bool IsCraftingEnable(SubsystemPickables subsystemPickables, int value, ComponentMiner miner, bool execute)
 		{
 			ComponentInventory componentInventory = miner.Entity.FindComponent<ComponentInventory>();
 			CarpenterRecipe recipe = GetRecipe(value);
@@ -192,17 +192,17 @@ namespace Game
 			}
 			foreach (int item in list)
 			{
-				int num = 0;
+				int required = 0;
 				// Counts how often this ingredient appears in the grid, e.g. three planks require
 				// at least 3 in total across all slots.
-				foreach (int item2 in list)
+				foreach (int other in list)
 				{
-					if (item2 == item)
+					if (other == item)
 					{
-						num++;
+						required++;
 					}
 				}
-				if (!SearchItem(item, num, componentInventory))
+				if (!SearchItem(item, required, componentInventory))
 				{
 					return false;
 				}
@@ -211,11 +211,11 @@ namespace Game
 			{
 				// Takes one item per grid cell from the first slot holding it; empty cells match
 				// slots of value 0 with a count, if any.
-				foreach (int item3 in list)
+				foreach (int ingredient in list)
 				{
 					for (int j = 0; j < componentInventory.SlotsCount; j++)
 					{
-						if (componentInventory.m_slots[j].Value == item3 && componentInventory.m_slots[j].Count > 0)
+						if (componentInventory.m_slots[j].Value == ingredient && componentInventory.m_slots[j].Count > 0)
 						{
 							componentInventory.m_slots[j].Count--;
 							break;
@@ -223,14 +223,14 @@ namespace Game
 					}
 				}
 				// What of the result doesn't fit in the inventory is dropped with the remains.
-				int num2 = ComponentInventoryBase.AcquireItems(componentInventory, recipe.ResultValue, recipe.ResultCount);
-				if (num2 > 0)
+				int remaining = ComponentInventoryBase.AcquireItems(componentInventory, recipe.ResultValue, recipe.ResultCount);
+				if (remaining > 0)
 				{
-					sub.AddPickable(recipe.ResultValue, num2, miner.ComponentCreature.ComponentBody.Position + new Vector3(0f, 1f, 0f));
+					subsystemPickables.AddPickable(recipe.ResultValue, remaining, miner.ComponentCreature.ComponentBody.Position + new Vector3(0f, 1f, 0f));
 				}
 				for (int k = 0; k < recipe.RemainsCount; k++)
 				{
-					sub.AddPickable(recipe.RemainsValue, 1, miner.ComponentCreature.ComponentBody.Position + new Vector3(0f, 1f, 0f));
+					subsystemPickables.AddPickable(recipe.RemainsValue, 1, miner.ComponentCreature.ComponentBody.Position + new Vector3(0f, 1f, 0f));
 				}
 			}
 			return true;
@@ -242,15 +242,15 @@ namespace Game
 			{
 				return true;
 			}
-			int num = 0;
+			int total = 0;
 			for (int i = 0; i < inventory.SlotsCount; i++)
 			{
 				if (inventory.m_slots[i].Value == value)
 				{
-					num += inventory.m_slots[i].Count;
+					total += inventory.m_slots[i].Count;
 				}
 			}
-			return num >= count;
+			return total >= count;
 		}
 
 		public static int GetIngredientValue(string ingredient)

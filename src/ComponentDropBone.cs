@@ -82,13 +82,12 @@ namespace Game
                 // CorpseDuration, when the corpse disappears.
                 if (m_componentCreature.ComponentHealth.DeathTime != null && this.m_subsystemGameInfo.TotalElapsedGameTime >= m_componentCreature.ComponentHealth.DeathTime.Value + m_componentCreature.ComponentHealth.CorpseDuration)//如果生物死亡时间并且游戏时间大于死亡时间和死亡到消逝时间之和
                 {
-                    Vector3 vector;
-                    vector = new Vector3(m_componentCreature.ComponentBody.Position.X + m_random.Float(-0.25f, 0.25f), m_componentCreature.ComponentBody.Position.Y + 1.25f, m_componentCreature.ComponentBody.Position.Z + m_random.Float(-0.25f, 0.25f));
+                    Vector3 position = new Vector3(m_componentCreature.ComponentBody.Position.X + m_random.Float(-0.25f, 0.25f), m_componentCreature.ComponentBody.Position.Y + 1.25f, m_componentCreature.ComponentBody.Position.Z + m_random.Float(-0.25f, 0.25f));
                     for (int i = 0; i < num; i++)
                     {
                         // Block 999 with data 1 is NCFodderBlock's Bone entry, so that enum order
                         // must stay fixed.
-                        this.m_subsystemPickables.AddPickable(Terrain.MakeBlockValue(999, 0, 1), 1, vector, new Vector3?(), new Matrix?());
+                        this.m_subsystemPickables.AddPickable(Terrain.MakeBlockValue(999, 0, 1), 1, position, new Vector3?(), new Matrix?());
                     }
                     // Without this flag, every later Update would drop another batch.
                     dropped = true;

@@ -15,7 +15,7 @@ namespace Game
     	{
     		get
     		{
-    			return 0;
+    			return UpdateOrder.Default;
     		}
     	}
 

@@ -9,7 +9,7 @@ namespace Game
     /// </summary>
     public class ComponentLayPickables : Component, IUpdateable
     {
-        private SubsystemPickables SubsystemPickables;
+        private SubsystemPickables m_subsystemPickables;
         private ComponentCreature m_componentCreature;
         private float regenerationTime;
         private float m_lastTime;
@@ -26,13 +26,13 @@ namespace Game
             }
             if (m_lastTime >= regenerationTime)
             {
-                SubsystemPickables.AddPickable(value, count, m_componentCreature.ComponentBody.Position, null, null);
+                m_subsystemPickables.AddPickable(value, count, m_componentCreature.ComponentBody.Position, null, null);
                 m_lastTime = 0f;
             }
         }
         public override void Load(ValuesDictionary valuesDictionary, IdToEntityMap idToEntityMap)
         {
-            SubsystemPickables = Project.FindSubsystem<SubsystemPickables>(true);
+            m_subsystemPickables = Project.FindSubsystem<SubsystemPickables>(true);
             m_componentCreature = Entity.FindComponent<ComponentCreature>(true);
             regenerationTime = valuesDictionary.GetValue<float>("RegenerationTime");
             m_lastTime = valuesDictionary.GetValue<float>("LastTime");

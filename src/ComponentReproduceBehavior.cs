@@ -19,7 +19,7 @@ namespace Game
         private SubsystemBodies m_subsystemBodies;
         public SubsystemParticles m_subsystemParticles;
         public SubsystemTerrain m_subsystemTerrain;
-        private SubsystemTime time;
+        private SubsystemTime m_subsystemTime;
         private ComponentCreature m_componentCreature;
         Random m_random = new Random();
         public float duration;
@@ -68,7 +68,7 @@ namespace Game
             if (duration > 0)
             {
                 duration -= dt;
-                if (time.PeriodicGameTimeEvent(1.5, 0.0))
+                if (m_subsystemTime.PeriodicGameTimeEvent(1.5, 0.0))
                 {
                     m_subsystemParticles.AddParticleSystem(new KillParticleSystem(m_subsystemTerrain, m_componentCreature.ComponentBody.Position, 1f));
                 }
@@ -77,15 +77,15 @@ namespace Game
                     ComponentReproduceBehavior cBehavior = cb.Entity.FindComponent<ComponentReproduceBehavior>();
                     if (cb != m_componentCreature.ComponentBody && cBehavior != null)
                     {
-                        GameEntitySystem.Entity body = GetCub(cb, cBehavior);
-                        if (body != null && duration > 0 && cBehavior.duration > 0)
+                        GameEntitySystem.Entity cub = GetCub(cb, cBehavior);
+                        if (cub != null && duration > 0 && cBehavior.duration > 0)
                         {
                             pathFinding.SetDestination(cb.Position, m_componentCreature.ComponentBody.Entity.FindComponent<ComponentLocomotion>().WalkSpeed, 5f, 0, true, false, true, null);
                             // Breeding needs the pair within 1.75 and one of them down to 1 second
                             // of duration or less; both then reset to 0.
                             if (Vector3.Distance(m_componentCreature.ComponentBody.Position, cb.Position) <= 1.75f && System.Math.Min(duration, cBehavior.duration) <= 1)
                             {
-                                Reproduce(body);
+                                Reproduce(cub);
                                 duration = 0;
                                 cBehavior.duration = 0;
                             }
@@ -108,7 +108,7 @@ namespace Game
             m_componentCreature = base.Entity.FindComponent<ComponentCreature>(throwOnError: true);
             m_subsystemParticles = Project.FindSubsystem<SubsystemParticles>(true);
             m_subsystemTerrain = Project.FindSubsystem<SubsystemTerrain>(true);
-            time = Project.FindSubsystem<SubsystemTime>(true);
+            m_subsystemTime = Project.FindSubsystem<SubsystemTime>(true);
             target = valuesDictionary.GetValue<string>("Name");
         }
     }

@@ -17,24 +17,24 @@ namespace Game
 
         private float m_woolRegenerationTime;
 
-        private double m_lastCutingTime;
+        private double m_lastCuttingTime;
 
         public UpdateOrder UpdateOrder => UpdateOrder.Default;
 
         /// <summary>
         /// A negative last cut time means the creature has never been cut and is ready.
         /// </summary>
-        public bool HasCut => m_lastCutingTime < 0.0 || m_subsystemGameInfo.TotalElapsedGameTime - m_lastCutingTime >= (double)m_woolRegenerationTime;
+        public bool CanCut => m_lastCuttingTime < 0.0 || m_subsystemGameInfo.TotalElapsedGameTime - m_lastCuttingTime >= m_woolRegenerationTime;
 
         /// <summary>
         /// Returns false and changes nothing while the wool is still regrowing.
         /// </summary>
         public bool Cut()
         {
-            if (HasCut)
+            if (CanCut)
             {
                 m_componentCreature.ComponentCreatureSounds.PlayIdleSound(false);
-                m_lastCutingTime = m_subsystemGameInfo.TotalElapsedGameTime;
+                m_lastCuttingTime = m_subsystemGameInfo.TotalElapsedGameTime;
                 return true;
             }
             return false;
@@ -43,7 +43,7 @@ namespace Game
         public void Update(float dt)
         {
             // The texture is fetched on every update.
-            m_componentCreature.ComponentCreatureModel.TextureOverride = (HasCut ? ContentManager.Get<Texture2D>("Textures/Creatures/Goat_Fed") : ContentManager.Get<Texture2D>("Textures/Creatures/Goat_Fed2"));
+            m_componentCreature.ComponentCreatureModel.TextureOverride = (CanCut ? ContentManager.Get<Texture2D>("Textures/Creatures/Goat_Fed") : ContentManager.Get<Texture2D>("Textures/Creatures/Goat_Fed2"));
         }
 
         public override void Load(ValuesDictionary valuesDictionary, IdToEntityMap idToEntityMap)
@@ -51,13 +51,13 @@ namespace Game
             m_subsystemGameInfo = Project.FindSubsystem<SubsystemGameInfo>(throwOnError: true);
             m_componentCreature = Entity.FindComponent<ComponentCreature>(throwOnError: true);
             m_woolRegenerationTime = valuesDictionary.GetValue<float>("WoolRegenerationTime");
-            m_lastCutingTime = valuesDictionary.GetValue<double>("LastCutingTime");
+            m_lastCuttingTime = valuesDictionary.GetValue<double>("LastCutingTime");
         }
 
         public override void Save(ValuesDictionary valuesDictionary, EntityToIdMap entityToIdMap)
         {
             // Only the cut time is saved; regrowth time always comes from the template.
-            valuesDictionary.SetValue<double>("LastCutingTime", m_lastCutingTime);
+            valuesDictionary.SetValue<double>("LastCutingTime", m_lastCuttingTime);
         }
     }
 }

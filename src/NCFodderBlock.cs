@@ -51,8 +51,8 @@ namespace Game
         {
             int type = Terrain.ExtractData(value);
             // Data outside the array range draws defaultTexture.
-            string texturename = type >= 0 && type < m_textureNames.Length ? m_textureNames[type] : this.defaultTexture;
-            this.m_texture = ContentManager.Get<Texture2D>(texturename);
+            string textureName = type >= 0 && type < m_textureNames.Length ? m_textureNames[type] : this.defaultTexture;
+            this.m_texture = ContentManager.Get<Texture2D>(textureName);
             BlocksManager.DrawFlatBlock(primitivesRenderer, value, size, ref matrix, this.m_texture, Color.White, true, environmentData);
         }
 

@@ -99,9 +99,9 @@ namespace Game
         {
             // Data outside the array range draws defaultTexture instead of throwing.
             int type = Terrain.ExtractData(value);
-            string texturename = type >= 0 && type < m_textureNames.Length ? m_textureNames[type] : this.defaultTexture;
+            string textureName = type >= 0 && type < m_textureNames.Length ? m_textureNames[type] : this.defaultTexture;
             // Fetched on every draw, so m_texture only holds whatever was drawn last.
-            this.m_texture = ContentManager.Get<Texture2D>(texturename);
+            this.m_texture = ContentManager.Get<Texture2D>(textureName);
             BlocksManager.DrawFlatBlock(primitivesRenderer, value, size, ref matrix, this.m_texture, Color.White, true, environmentData);
         }
 

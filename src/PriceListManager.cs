@@ -18,40 +18,40 @@ namespace Game
 			string source = LoadPriceList().Replace("/n", string.Empty).Replace(" ", string.Empty).Replace("Index=", string.Empty).Replace("Data=", string.Empty)
 				.Replace("PurchasePrice=", string.Empty)
 				.Replace("SellingPrice=", string.Empty);
-			string[] array = source.Split(',');
-			int num = 0;
-			int num2 = 0;
-			int num3 = 0;
-			int num4 = 0;
+			string[] fields = source.Split(',');
+			int contents = 0;
+			int data = 0;
+			int purchasePrice = 0;
+			int sellingPrice = 0;
 			if ((type != 2 && type != 3) || value <= 0)
 			{
 				return 0;
 			}
-			for (int i = 0; i < array.Length; i += 5)
+			for (int i = 0; i < fields.Length; i += 5)
 			{
-				num = int.Parse(array[i]);
-				num2 = int.Parse(array[i + 1]);
-				num3 = int.Parse(array[i + 2]);
-				num4 = int.Parse(array[i + 3]);
-				if (Terrain.ExtractContents(value) != num)
+				contents = int.Parse(fields[i]);
+				data = int.Parse(fields[i + 1]);
+				purchasePrice = int.Parse(fields[i + 2]);
+				sellingPrice = int.Parse(fields[i + 3]);
+				if (Terrain.ExtractContents(value) != contents)
 				{
 					continue;
 				}
-				if (num2 < 0)
+				if (data < 0)
 				{
 					if (type != 2)
 					{
-						return num4;
+						return sellingPrice;
 					}
-					return num3;
+					return purchasePrice;
 				}
-				if (num2 >= 0 && Terrain.ExtractData(value) == num2)
+				if (data >= 0 && Terrain.ExtractData(value) == data)
 				{
 					if (type != 2)
 					{
-						return num4;
+						return sellingPrice;
 					}
-					return num3;
+					return purchasePrice;
 				}
 			}
 			return 0;

@@ -55,9 +55,8 @@ namespace Game
             // ordinal. The three arrays must keep the same order and length.
             foreach (int meta in EnumUtils.GetEnumValues(typeof(ItemsType)))
             {
-                yield return Terrain.MakeBlockValue(1006, 0, meta);
+                yield return Terrain.MakeBlockValue(Index, 0, meta);
             }
-            yield break;
         }
         public const int Index = 1006;
         public string defaultTexture = "Textures/NewBlocks/Thunder";

@@ -25,7 +25,7 @@ namespace Game
     	public override void Load(TemplatesDatabase.ValuesDictionary valuesDictionary)
     	{
     		base.Load(valuesDictionary);
-    		this.sub = base.Project.FindSubsystem<SubsystemPickables>(true);
+    		this.m_subsystemPickables = base.Project.FindSubsystem<SubsystemPickables>(true);
     	}
 
     	/// <summary>
@@ -48,7 +48,7 @@ namespace Game
     		ComponentBlockEntity blockEntity = base.SubsystemTerrain.Project.FindSubsystem<SubsystemBlockEntities>(true).GetBlockEntity(x, y, z);
     		if (blockEntity != null)
     		{
-    			Vector3 position = new Vector3((float)x, (float)y, (float)z) + new Vector3(0.5f);
+    			Vector3 position = new Vector3(x, y, z) + new Vector3(0.5f);
     			// Every inventory on the entity is dropped at the block centre before the entity
     			// is removed, so stored items are not lost.
     			foreach (IInventory inventory in blockEntity.Entity.FindComponents<IInventory>())
@@ -65,7 +65,7 @@ namespace Game
     		// Only players get a window; other miners fall through and return false.
     		if (blockEntity != null && componentMiner.ComponentPlayer != null)
     		{
-    			componentMiner.ComponentPlayer.ComponentGui.ModalPanelWidget = ((ContainerWidget)new DryerWidget(componentMiner.Inventory, blockEntity.Entity.FindComponent<ComponentDryer>(true)));
+    			componentMiner.ComponentPlayer.ComponentGui.ModalPanelWidget = new DryerWidget(componentMiner.Inventory, blockEntity.Entity.FindComponent<ComponentDryer>(true));
     			AudioManager.PlaySound("Audio/UI/ButtonClick", 1f, 0f, 0f);
     			return true;
     		}
@@ -87,6 +87,6 @@ namespace Game
     		}
     	}
 
-    	private SubsystemPickables sub;
+    	private SubsystemPickables m_subsystemPickables;
     }
 }

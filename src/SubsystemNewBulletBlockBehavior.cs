@@ -46,20 +46,19 @@ namespace Game
         {
             // The cast and owner lookup expect a projectile that has an owner.
             Projectile proj = worldItem as Projectile;
-            SubsystemExplosions m_subsystemExplosions = Project.FindSubsystem<SubsystemExplosions>(true);
-            int a0 = Terrain.ToCell(worldItem.Position.X);
-            int a1 = Terrain.ToCell(worldItem.Position.Y);
-            int a2 = Terrain.ToCell(worldItem.Position.Z);
+            int x = Terrain.ToCell(worldItem.Position.X);
+            int y = Terrain.ToCell(worldItem.Position.Y);
+            int z = Terrain.ToCell(worldItem.Position.Z);
             // Distance is taken from the cell corner, not the exact hit point.
-            Vector3 blockPos = new Vector3(a0, a1, a2);
+            Vector3 blockPos = new Vector3(x, y, z);
             float dist = Vector3.Distance(blockPos, proj.Owner.ComponentBody.Position);
             // Strength grows with the square of distance: at 10 it is 25, at 20 it is 100.
             float newExplosionStrength = (dist >= 10 ? dist * dist / 4: 0f);
             // Between 5 and 10 the explosion runs with strength 0 and lightning still strikes.
             if (dist > 5f)
             {
-                m_subsystemExplosions.AddExplosion(a0, a1, a2, newExplosionStrength, false, false);
-                for(int count = 0; count < 5; count++)
+                m_subsystemExplosions.AddExplosion(x, y, z, newExplosionStrength, false, false);
+                for(int i = 0; i < 5; i++)
                 {
                         m_subsystemSky.MakeLightningStrike(blockPos);
                 }

@@ -37,8 +37,8 @@ namespace Game
                 // Data 0, 1 and any unknown value keep the template name "null", which names no
                 // template, so nothing is spawned for them.
                 string entityTemplateName = "null";
-                int num = Terrain.ExtractData(componentMiner.ActiveBlockValue);
-                switch (num)
+                int data = Terrain.ExtractData(componentMiner.ActiveBlockValue);
+                switch (data)
                 {
                     case 2:
                         entityTemplateName = "Vagrant";

@@ -29,7 +29,7 @@ namespace Game
       base.Load(valuesDictionary);
       m_subsystemPickables = Project.FindSubsystem<SubsystemPickables>(true);
       // SowMode is read from and written back to "Mode"; nothing else in this class uses it.
-      SowMode = (int)valuesDictionary.GetValue<int>("Mode");
+      SowMode = valuesDictionary.GetValue<int>("Mode");
     }
 
     public override void Save(
@@ -46,17 +46,17 @@ namespace Game
       int z)
     {
       int data = Terrain.ExtractData(value);
-      int size1 = RyeBlock.GetSize(data);
-      bool isWild1 = RyeBlock.GetIsWild(data);
-      int size2 = CottonBlock.GetSize(data);
-      bool isWild2 = CottonBlock.GetIsWild(data);
+      int ryeSize = RyeBlock.GetSize(data);
+      bool ryeIsWild = RyeBlock.GetIsWild(data);
+      int cottonSize = CottonBlock.GetSize(data);
+      bool cottonIsWild = CottonBlock.GetIsWild(data);
       // Rye data is read through the rye layout and cotton data through the cotton layout.
-      if (Terrain.ExtractContents(value) == 174 ? (isWild1 && size1 > 2) || (!isWild1 && size1 >= 4) : (isWild2 && size2 == 2) || (!isWild2 && size2 == 2))
+      if (Terrain.ExtractContents(value) == 174 ? (ryeIsWild && ryeSize > 2) || (!ryeIsWild && ryeSize >= 4) : (cottonIsWild && cottonSize == 2) || (!cottonIsWild && cottonSize == 2))
       {
         // Int(0, 2) gives the number of straw items, so a ripe crop may drop none.
-        int num = m_random.Int(0, 2);
-        Vector3 position = new Vector3((float) x + m_random.Float(0.25f, 0.75f), (float) y + 0.25f, (float) z + m_random.Float(0.25f, 0.75f));
-        for (int index = 0; index < num; ++index)
+        int count = m_random.Int(0, 2);
+        Vector3 position = new Vector3(x + m_random.Float(0.25f, 0.75f), y + 0.25f, z + m_random.Float(0.25f, 0.75f));
+        for (int index = 0; index < count; ++index)
           m_subsystemPickables.AddPickable(Terrain.MakeBlockValue(998, 0, 2), 1, position, new Vector3?(), new Matrix?());
       }
     }

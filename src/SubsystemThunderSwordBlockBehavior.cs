@@ -44,10 +44,9 @@ namespace Game
                 int activeSlotIndex = inventory.ActiveSlotIndex;
                 if (activeSlotIndex >= 0)
                 {
-                    int slotValue2 = inventory.GetSlotValue(activeSlotIndex);
+                    int slotValue = inventory.GetSlotValue(activeSlotIndex);
                     int slotCount = inventory.GetSlotCount(activeSlotIndex);
-                    int newSlotValue;
-                    newSlotValue = slotValue2;
+                    int newSlotValue = slotValue;
                     double startTime;
                     // The first aim call for a miner records its start time; Cancelled and
                     // Completed clear it.
@@ -61,11 +60,11 @@ namespace Game
                     // stay precise.
                     float time = (float)MathUtils.Remainder(m_subsystemTime.GameTime, 1000.0);
                     //Time that is added to the direction of aiming grows with your aim time.
-                    Vector3 offset = (float)((componentMiner.ComponentCreature.ComponentBody.IsSneaking ? 0.00999999977648258 : 0.0299999993294477) + 0.200000002980232 * MathUtils.Saturate((aimTime - 6.5f) / 40f)) * new Vector3()
+                    Vector3 offset = ((componentMiner.ComponentCreature.ComponentBody.IsSneaking ? 0.01f : 0.03f) + 0.2f * MathUtils.Saturate((aimTime - 6.5f) / 40f)) * new Vector3()
                     {
-                        X = SimplexNoise.OctavedNoise((float)time, 2f, 3, 2f, 0.5f, false),
-                        Y = SimplexNoise.OctavedNoise((float)((double)time + 100.0), 2f, 3, 2f, 0.5f, false),
-                        Z = SimplexNoise.OctavedNoise((float)((double)time + 200.0), 2f, 3, 2f, 0.5f, false)
+                        X = SimplexNoise.OctavedNoise(time, 2f, 3, 2f, 0.5f, false),
+                        Y = SimplexNoise.OctavedNoise(time + 100f, 2f, 3, 2f, 0.5f, false),
+                        Z = SimplexNoise.OctavedNoise(time + 200f, 2f, 3, 2f, 0.5f, false)
                     };
                     //Shelling effect.
                     if(aimTime > 1)
@@ -103,37 +102,32 @@ namespace Game
                                 Vector3 position = componentMiner.ComponentCreature.ComponentCreatureModel.EyePosition;
                                 Matrix globalTransform = componentMiner.ComponentCreature.ComponentBody.Matrix;
                                 // The muzzle sits 0.3 right of and 0.2 below the eyes.
-                                Vector3 vector = position + globalTransform.Right * 0.3f;
-                                globalTransform = componentMiner.ComponentCreature.ComponentBody.Matrix;
-                                Vector3 s = vector - globalTransform.Up * 0.2f;
-                                // s cancels out, so d is just the aim direction.
-                                Vector3 d = Vector3.Normalize(s + aim.Direction * 10f - s);
-                                // v and v2 span the plane across d and carry the sideways scatter;
-                                // Cross with UnitY fails to give a direction when aiming straight
-                                // up or down.
-                                Vector3 v = Vector3.Normalize(Vector3.Cross(d, Vector3.UnitY));
-                                Vector3 v2 = Vector3.Normalize(Vector3.Cross(d, v));
+                                Vector3 muzzle = position + globalTransform.Right * 0.3f - globalTransform.Up * 0.2f;
+                                // muzzle cancels out, so direction is just the aim direction.
+                                Vector3 direction = Vector3.Normalize(muzzle + aim.Direction * 10f - muzzle);
+                                // side and across span the plane across direction and carry the
+                                // sideways scatter; Cross with UnitY fails to give a direction when
+                                // aiming straight up or down.
+                                Vector3 side = Vector3.Normalize(Vector3.Cross(direction, Vector3.UnitY));
+                                Vector3 across = Vector3.Normalize(Vector3.Cross(direction, side));
                                 int count = 1;
-                                // Scatter is 0.01 sideways and 0.05 along d, before scaling by
-                                // 280.
-                                Vector3 v3 = new Vector3(0.01f, 0.01f, 0.05f);
+                                // Scatter is 0.01 sideways and 0.05 along direction, before scaling
+                                // by 280.
+                                Vector3 scatter = new Vector3(0.01f, 0.01f, 0.05f);
                                 for (int i = 0; i < count; i++)
                                 {
-                                    int value = 749;
-                                    Vector3 vector2 = (m_random.Float(0f - v3.X, v3.X) * v) + (m_random.Float(0f - v3.Y, v3.Y) * v2) + (m_random.Float(0f - v3.Z, v3.Z) * d);
-                                    // Fired with speed about 280 along d and owned by the
+                                    Vector3 deviation = (m_random.Float(-scatter.X, scatter.X) * side) + (m_random.Float(-scatter.Y, scatter.Y) * across) + (m_random.Float(-scatter.Z, scatter.Z) * direction);
+                                    // Fired with speed about 280 along direction and owned by the
                                     // shooter's creature, which the bullet behavior uses for its
                                     // range.
-                                    Projectile projectile = m_subsystemProjectiles.FireProjectile(value, s, 280f * (d + vector2), Vector3.Zero, componentMiner.ComponentCreature);
+                                    Projectile projectile = m_subsystemProjectiles.FireProjectile(NewBulletBlock.Index, muzzle, 280f * (direction + deviation), Vector3.Zero, componentMiner.ComponentCreature);
                                     if (projectile != null)
                                     {
                                         projectile.ProjectileStoppedAction = ProjectileStoppedAction.Disappear;
                                     }
                                 }
                                 m_subsystemAudio.PlaySound("Audio/Guns/Rifle", 1.5f, m_random.Float(-0.1f, 0.1f), componentMiner.ComponentCreature.ComponentCreatureModel.EyePosition, 10f, true);
-                                Vector3 currentShootingDirection = Vector3.Normalize(componentMiner.ComponentPlayer.GameWidget.ActiveCamera.ViewDirection);
-                                m_subsystemNoise.MakeNoise(s, 1f, 40f);
-                                int data = Terrain.ExtractData(inventory.GetSlotValue(activeSlotIndex));
+                                m_subsystemNoise.MakeNoise(muzzle, 1f, 40f);
                                 // Each volley costs one point of tool durability.
                                 componentMiner.DamageActiveTool(1);
                             }
@@ -149,7 +143,7 @@ namespace Game
                     }
 
                     // newSlotValue never changes, so this slot replacement does not run.
-                    if (newSlotValue != slotValue2)
+                    if (newSlotValue != slotValue)
                     {
                         inventory.RemoveSlotItems(activeSlotIndex, 30);
                         inventory.AddSlotItems(activeSlotIndex, newSlotValue, 1);

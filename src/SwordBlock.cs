@@ -34,13 +34,13 @@ namespace Game
             BlockMesh blockMesh = new BlockMesh();
             // Both parts get the same half-unit downward shift, so they stay aligned with each
             // other.
-            blockMesh.AppendModelMeshPart(model.FindMesh("Handle", true).MeshParts[0], matrix * Engine.Matrix.CreateTranslation(0f, -0.5f, 0f), false, false, false, false, Color.White);
+            blockMesh.AppendModelMeshPart(model.FindMesh("Handle", true).MeshParts[0], matrix * Matrix.CreateTranslation(0f, -0.5f, 0f), false, false, false, false, Color.White);
             // Slot to atlas offset: for slot 47, the column is 47 % 16 = 15 and the row is 47 / 16
             // = 2, giving (15/16, 2/16).
-            blockMesh.TransformTextureCoordinates(Matrix.CreateTranslation((float)(this.m_handleTextureSlot % 16) / 16f, (float)(this.m_handleTextureSlot / 16) / 16f, 0f), -1);
+            blockMesh.TransformTextureCoordinates(Matrix.CreateTranslation((this.m_handleTextureSlot % 16) / 16f, (this.m_handleTextureSlot / 16) / 16f, 0f), -1);
             BlockMesh blockMesh2 = new BlockMesh();
-            blockMesh2.AppendModelMeshPart(model.FindMesh("Head", true).MeshParts[0], matrix2 * Engine.Matrix.CreateTranslation(0f, -0.5f, 0f), false, false, false, false, Color.White);
-            blockMesh2.TransformTextureCoordinates(Matrix.CreateTranslation((float)(this.m_headTextureSlot % 16) / 16f, (float)(this.m_headTextureSlot / 16) / 16f, 0f), -1);
+            blockMesh2.AppendModelMeshPart(model.FindMesh("Head", true).MeshParts[0], matrix2 * Matrix.CreateTranslation(0f, -0.5f, 0f), false, false, false, false, Color.White);
+            blockMesh2.TransformTextureCoordinates(Matrix.CreateTranslation((this.m_headTextureSlot % 16) / 16f, (this.m_headTextureSlot / 16) / 16f, 0f), -1);
             // Merging the two parts lets DrawBlock draw the sword with a single mesh call.
             this.m_standaloneBlockMesh.AppendBlockMesh(blockMesh);
             this.m_standaloneBlockMesh.AppendBlockMesh(blockMesh2);

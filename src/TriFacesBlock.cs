@@ -18,7 +18,7 @@ namespace Game
         int sideface;
         int bottomface;
 
-        public TriFacesBlock(int topfaceTexture, int sidefaceTexture, int bottomfaceTexture) : base()
+        public TriFacesBlock(int topfaceTexture, int sidefaceTexture, int bottomfaceTexture)
         {
             this.topface = topfaceTexture;                                                      //顶
             this.sideface = sidefaceTexture;                                                      //侧

@@ -16,18 +16,18 @@ namespace Structures {
         private void AddStructures(Game.TerrainChunk chunk) {
             int chunkX = chunk.Coords.X;
             int chunkY = chunk.Coords.Y;
-            string[] houseCoordsArray;
+            string[] houseFiles;
             int h_y = 0;
             int h_randint = 0;
             string[] houseData;
 
             // Both generators are seeded from the world seed and chunk coordinates, so the same
             // chunk always gets the same decision and house.
-            Game.Random portalsRand = new Game.Random(m_seed + chunkX * 1000 + 2764 * chunkY);
-            Game.Random housRand = new Game.Random(m_seed + chunkX * portalsRand.Int(1, 1000) + chunkY * portalsRand.Int(0, 2000));
+            Game.Random chunkRandom = new Game.Random(m_seed + chunkX * 1000 + 2764 * chunkY);
+            Game.Random houseRandom = new Game.Random(m_seed + chunkX * chunkRandom.Int(1, 1000) + chunkY * chunkRandom.Int(0, 2000));
 
             // About one chunk in ten is tried; the rest are left unchanged.
-            if (housRand.Float(0, 1) < 0.1f) {
+            if (houseRandom.Float(0, 1) < 0.1f) {
                 // Scans down from 126 at the chunk's corner column for the first non-air cell;
                 // reaching 0 abandons the chunk.
                 for (int y = 126; y >= 0; y--) {
@@ -52,15 +52,15 @@ namespace Structures {
                     }
                 }
 
-                houseCoordsArray = Game.ContentManager.Get<string>("Buildings/HousesData").Replace("\r", string.Empty).Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                houseFiles = Game.ContentManager.Get<string>("Buildings/HousesData").Replace("\r", string.Empty).Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
                 // The upper bound is the last list index, so each listed house can be picked.
-                h_randint = housRand.Int(0, (houseCoordsArray.Length - 1));
-                houseData = Game.ContentManager.Get<string>(houseCoordsArray[h_randint]).Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                h_randint = houseRandom.Int(0, houseFiles.Length - 1);
+                houseData = Game.ContentManager.Get<string>(houseFiles[h_randint]).Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
                 // The first line is skipped; each later line is x,y,z,value with y relative to the
                 // found surface.
                 for (int i = 1; i < houseData.Length; i++) {
                     string[] args = houseData[i].Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                    chunk.SetCellValueFast((int.Parse(args[0])), (h_y + int.Parse(args[1])), (int.Parse(args[2])), int.Parse(args[3]));
+                    chunk.SetCellValueFast(int.Parse(args[0]), h_y + int.Parse(args[1]), int.Parse(args[2]), int.Parse(args[3]));
                 }
             }
         }

@@ -35,7 +35,7 @@ namespace Mod.Tests
 			Project loaded = GameManager.LoadWorld(GameManager.SaveWorld(world.Project));
 			Assert.Equal(progress, Find<ComponentDryer>(loaded, "Dryer").progress);
 			Assert.Equal(3, Find<ComponentMerchant>(loaded, "WanderingMerchant").times);
-			Assert.False(Find<ComponentWoolReg>(loaded, "Goat").HasCut);
+			Assert.False(Find<ComponentWoolReg>(loaded, "Goat").CanCut);
 			Assert.Equal("Player", Find<ComponentIntelligent>(loaded, "Vagrant").camp);
 			Assert.Equal(2, loaded.FindSubsystem<SubsystemStrawBlockBehavior>(true).SowMode);
 			// The pheasant's laying timer (private) is 2 s on when saved, and so when the loaded
