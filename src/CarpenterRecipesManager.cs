@@ -264,8 +264,7 @@ namespace Game
 			Block[] array = BlocksManager.FindBlocksByCraftingId(ingredient);
 			if (array.Length > 0)
 			{
-				Block[] array2 = array;
-				foreach (Block block in array2)
+				foreach (Block block in array)
 				{
 					if (block != null)
 					{
